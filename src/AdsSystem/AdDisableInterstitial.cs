@@ -1,0 +1,23 @@
+using System;
+
+namespace AdsSystem
+{
+    public class AdDisableInterstitial : IAdInterstitial
+    {
+        public bool IsLoaded { get { return false; } }
+        public bool Disabled { get; set; }
+
+        public void Show(Action shownCalback = null, Action hidedCalback = null) { }
+
+        public bool InRequesting { get { return false; } }
+
+        public void Request(string id = "", Action<bool> loadedCallback = null) {
+            if(loadedCallback != null)
+                loadedCallback(false);
+        }
+
+        public void Unsubscribe() { }
+
+        public void Destroy() { }
+    }
+}
