@@ -38,7 +38,7 @@ public class ScreenBase : MonoBehaviour
 		if (faded)
 		{
 			_hiding = true;
-			_fadeCanvas.Out(_hideSpeed, isDone: () =>
+			_fadeCanvas.Out(_hideSpeed, callback: () =>
 			{
 				_hiding = false;
 				// The object is deactivated only after the fade-out finishes, so it stays visible
@@ -70,7 +70,7 @@ public class ScreenBase : MonoBehaviour
 		if (faded)
 		{
 			_showing = true;
-			_fadeCanvas.In(_showSpeed, isDone: () =>
+			_fadeCanvas.In(_showSpeed, callback: () =>
 		   {
 			   _showing = false;
 			   onShown?.Invoke();

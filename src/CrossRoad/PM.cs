@@ -94,6 +94,10 @@ namespace CrossRoad
                 Debug.Log("No internet connection, level settings...");
                 GameManager.Instance.InitializeGame();
             }
+            else
+            {
+                StartCoroutine(DownloadJsonNotForced());
+            }
         }
 
         void Awake()

@@ -31,7 +31,7 @@ namespace SceneSystem
         IEnumerator Start()
         {
             yield return new WaitForSeconds(_startDelay);
-            SceneController.LoadScene(LoadingScene, onLoaded: () =>
+            SceneController.LoadScene(LoadingScene, onLoadedCallback: () =>
             {
                 OnLoadedScene();
                 SessionContoller.StartTrackGamePlayEvent();
