@@ -1,5 +1,5 @@
 using UnityEngine;
-using static AdsSystem;
+using AdsSystem;
 using GlobalAdsService;
 
 /// <summary>

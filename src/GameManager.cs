@@ -290,6 +290,7 @@ public class GameManager : MonoBehaviour
 
     public void DebugLoadLevelInvoke()
     {
+        DebugLoadLevelEvent();
     }
     #endregion
 
@@ -939,10 +940,10 @@ public class GameManager : MonoBehaviour
         // car there, so carStartQueuePositions must not be empty.
         initialCarSpawn = GetCurrentPlatform().carQueue[GetCurrentPlatform().carQueue.Count - 1].transform.position;
 
+        carCountText.text = carCount.ToString();
         if (lvl == 0)
         {
             timeInGame = 0;
-            carCountText.text = carCount.ToString();
         }
         else
         {

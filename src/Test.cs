@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using static AdsSystem;
+using AdsSystem;
 using GlobalAdsService;
 
 

@@ -1,3 +1,5 @@
+using CrossPromoSystem;
+
 namespace AdsSystem
 {
     /// <summary>

@@ -19,6 +19,8 @@ namespace CrossPromoSystem
     public enum CROSS_TYPE
     {
         INTER,
-        INCUT
+        INCUT,
+        SMALL,
+        BIG
     }
 }

@@ -36,7 +36,7 @@ namespace GlobalAdsService
 			Ads.RequestBanner(BannerSize.SMART_BANNER, BannerPosition.BOTTOM, res => { Ads.ShowBanner(); });
 			Ads.RequestRewarded();
 			
-			LoadInterTracker.SetEndTime(hours: 0, mins:0, secs: 8);  
+			LoadInterTracker.SetEndTime(hours: 0, minutes:0, seconds: 8);  
   
 			if (_isFirstStart)
 			{
@@ -66,7 +66,7 @@ namespace GlobalAdsService
 					// stays true.
 					if (!LoadInterTracker.TimeEnded & res)
 					{    
-						ReloadAppTracker.SetEndTime(hours: 0, mins: 15);
+						ReloadAppTracker.SetEndTime(hours: 0, minutes: 15);
 						Ads.ShowInterstitial(interController, () =>
 						{
 						}, () => {
@@ -76,7 +76,7 @@ namespace GlobalAdsService
 					}
 					else
 					{
-						ReloadAppTracker.SetEndTime(hours: 0, secs: 1);
+						ReloadAppTracker.SetEndTime(hours: 0, seconds: 1);
 					}
 				}); 
 			}

@@ -69,11 +69,11 @@ namespace SceneSystem
                                     SimpleSceneManager.Unload(loadingScreen.Scene.ToString());
                                 });
                             });
+                            loadingScreen.AddProgress(SimpleSceneManager.GetLoadingAsyncOperation(scene));
                         });
 
                         
 
-                        loadingScreen.AddProgress(SimpleSceneManager.GetLoadingAsyncOperation(scene));
                     });
 
 				    

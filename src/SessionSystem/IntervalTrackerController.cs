@@ -70,6 +70,7 @@ namespace SessionSystem
 			
 				// If pause came 10 s into a 15 s interval, the resume timer runs 5 s.
 				ResumeTimer(_repeatTimeSeconds - spentLeft);
+				_startTracker.SetStartTime(DateTime.Now.AddSeconds(-spentLeft));
 				SessionLogger.LogEvent("RESUME_TRACKING " + (_repeatTimeSeconds - spentLeft));
 		}
 
@@ -82,6 +83,7 @@ namespace SessionSystem
 				_pauseTime = _pauseTime.Add(_pauseTracker.TimeUntilSaveStart);
 			}
 			IsStoped = true;
+			PauseTimer();
 			IsStarted = false;
 			IsPaused = false;
 			SessionLogger.LogEvent("STOP_TRACKING");

@@ -32,6 +32,7 @@ namespace SessionSystem
             {
                 PlayerPrefs.SetString("DAY_OF_SESSION", DateTime.Now.ToString());
                 PlayerPrefs.SetInt("SESSION_DAY", 1);
+                _incresedPerDaySession = true;
             }
             else
             {
@@ -39,6 +40,7 @@ namespace SessionSystem
                 if (!_incresedPerDaySession)
                 {
                     _incresedPerDaySession = true;
+                    PlayerPrefs.SetString("DAY_OF_SESSION", DateTime.Now.ToString());
                     PlayerPrefs.SetInt("SESSION_DAY", PlayerPrefs.GetInt("SESSION_DAY", 0) + 1);
                 }
             }

@@ -1,0 +1,242 @@
+using AdsSystem;
+using System.Reflection;
+using GlobalAdsService;
+using PurchasingSystem;
+using SessionSystem;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+public class AdsTests : IDisposable
+{
+    private readonly List<string> Log = new();
+
+    public AdsTests()
+    {
+        NewStart(Directory.CreateTempSubdirectory("ads").FullName);
+        AdsLogger.OnLogEvent += Logged;
+        AdsLogger.OnLogEventWithPlacement += LoggedWithPlacement;
+        AdsLogger.OnLogEventWithErrorAndPlacement += LoggedWithError;
+    }
+
+    public void Dispose()
+    {
+        AdsLogger.OnLogEvent -= Logged;
+        AdsLogger.OnLogEventWithPlacement -= LoggedWithPlacement;
+        AdsLogger.OnLogEventWithErrorAndPlacement -= LoggedWithError;
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    private void Logged(string source, string type, string @event) => Log.Add($"{source} {type} {@event}");
+    private void LoggedWithPlacement(string source, string type, string @event, string id) => Logged(source, type, @event);
+    private void LoggedWithError(string source, string type, string @event, string error, string id) => Logged(source, type, $"{@event} {error}");
+
+    /// <summary>
+    /// The game started on a device whose PlayerPrefs live in dir: the engine and Ads start over
+    /// (as off Android), and the singletons the reset destroyed may be made again.
+    /// </summary>
+    private static void NewStart(string dir)
+    {
+        Engine.Reset();
+        Engine.PersistentDataPath = dir;
+        typeof(Ads).GetField("_inited", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        Ads.RequestType = AdsRequestType.FACEBOOK_ADMOB;
+        foreach (var singleton in new[] { typeof(CrossSceneSingelton<ApplicationStates>), typeof(CrossSceneSingelton<Purchaser>) })
+            singleton.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+    }
+
+    private bool BannerShown() => Log.Any(l => l.EndsWith("BANNER SHOW"));
+
+    [Theory]
+    [InlineData(typeof(CrossVideoInCutAndAds))]
+    [InlineData(typeof(SplashCrossInter))]
+    public void Strategy_Init_ShowsTheBannerAndLoadsInterstitialAndRewarded(Type strategy)
+    {
+        PlayerPrefs.SetInt("IS_FIRST_START", 0);
+        GlobalAds.Init((IGlobalAdController)Activator.CreateInstance(strategy));
+        Assert.True(Engine.RunUntil(() => GlobalAds.IsInterstitialAdLoaded && GlobalAds.IsRewardAdLoaded && BannerShown()));
+    }
+
+    [Fact]
+    public void DefaultStrategy_ShowsAdsWithTheirCallbacks_AndRequestsTheNext()
+    {
+        GlobalAds.Init(new DefauldGlobalAdController());
+        Assert.True(Engine.RunUntil(() => GlobalAds.IsInterstitialAdLoaded && GlobalAds.IsRewardAdLoaded && BannerShown()));
+        Assert.Equal(AD_SOURCE.FB, GlobalAds.CurrentInterstitialSource);
+        Log.Clear();
+
+        bool shown = false, closed = false;
+        GlobalAds.ShowInterstitialAd(() => shown = true, () => closed = true);
+        Assert.True(shown);
+        // The banner of the network about to show a full-screen ad is requested again first.
+        Assert.Equal(new[] { "FB BANNER CLOSED", "FB BANNER REQUEST", "FB INTER SHOW" }, Log.Take(3));
+        Assert.True(Engine.RunUntil(() => closed));
+        Assert.True(Engine.RunUntil(() => GlobalAds.IsInterstitialAdLoaded));
+
+        bool rewarded = false, notRewarded = false;
+        GlobalAds.ShowRewardAd(null, () => rewarded = true, () => notRewarded = true);
+        Assert.True(Engine.RunUntil(() => rewarded));
+        Assert.False(notRewarded);
+
+        // The next rewarded is still loading: the interstitial stands in and its close counts as rewarded.
+        Assert.False(GlobalAds.IsRewardAdLoaded);
+        bool continued = false;
+        GlobalAds.ShowRewardOrInterAd(null, () => continued = true, null);
+        Assert.True(Engine.RunUntil(() => continued));
+
+        // Requests through GlobalAds pass the client trust check first, which refuses off Android.
+        bool? answer = null;
+        GlobalAds.RequestRewardAd(r => answer = r);
+        Engine.Run(0.5f);
+        Assert.Null(answer);
+    }
+
+    [Fact]
+    public void SplashCrossInter_FirstStart_ShowsTheBannerOnlyAfterTheCrossInterstitialCloses()
+    {
+        PlayerPrefs.DeleteKey("IS_FIRST_START");
+        GlobalAds.Init(new SplashCrossInter());
+        Assert.True(Engine.RunUntil(() => GlobalAds.IsInterstitialCrossPromoShown));
+        Engine.Run(0.5f);
+        Assert.False(BannerShown());
+
+        GlobalAds.CloseInterstitialCrossPromo();
+        Assert.True(Engine.RunUntil(BannerShown));
+        Assert.Equal(0, PlayerPrefs.GetInt("IS_FIRST_START"));
+    }
+
+    [Theory]
+    [InlineData(true, true, false, true)]   // first start: 96 hours of splashes begin
+    [InlineData(false, true, false, false)] // the 96 hours are over
+    [InlineData(false, false, true, false)] // a splash showed less than 15 minutes ago
+    [InlineData(false, false, false, true)]  // within the 96 hours and past the 15 minutes
+    public void SplashAdInter_DateTrackersDecideTheSplash(bool firstStart, bool daysOver, bool reloadPending, bool splashTried)
+    {
+        var splash = new SplashAdInter();
+        if (firstStart) PlayerPrefs.DeleteKey("IS_FIRST_START"); else PlayerPrefs.SetInt("IS_FIRST_START", 0);
+        splash.DayTracker.SetEndTime(DateTime.Now.AddHours(daysOver ? -1 : 1));
+        splash.ReloadAppTracker.SetEndTime(DateTime.Now.AddMinutes(reloadPending ? 15 : -1));
+
+        GlobalAds.Init(splash);
+        Engine.Run(0.5f);
+
+        // Off Android the splash placement is empty, so the AdMob splash request gets no fill.
+        Assert.Equal(splashTried, Log.Contains("ADMOB INTER FAILED No fill"));
+        Assert.False(splash.WillShowInter);
+        Assert.Equal(!splashTried && !reloadPending, splash.ReloadAppTracker.TimeEnded);
+        if (firstStart) Assert.True(splash.DayTracker.EndTime > DateTime.Now.AddHours(95));
+    }
+
+    [Theory]
+    [InlineData(typeof(IronSourceAdAndIncutController), false, false)]
+    [InlineData(typeof(EmptyGlobalAdsController), null, null)]
+    public void PlaceholderStrategies_AnswerWithoutAds(Type strategy, bool? rewardAnswer, bool? interAnswer)
+    {
+        GlobalAds.Init((IGlobalAdController)Activator.CreateInstance(strategy));
+        bool? reward = null, inter = null;
+        bool called = false;
+        GlobalAds.RequestRewardAd(r => reward = r);
+        GlobalAds.RequestInterstitialAd(r => inter = r);
+        GlobalAds.ShowRewardAd(() => called = true, () => called = true, () => called = true);
+        GlobalAds.ShowInterstitialAd(() => called = true, () => called = true);
+        Engine.Run(0.5f);
+
+        Assert.Equal(rewardAnswer, reward);
+        Assert.Equal(interAnswer, inter);
+        Assert.False(called || GlobalAds.IsRewardAdLoaded || GlobalAds.IsInterstitialAdLoaded);
+    }
+
+    [Theory]
+    [InlineData(AdsRequestType.FACEBOOK_ADMOB, "FB ADMOB")]
+    [InlineData(AdsRequestType.ADMOB_FACEBOOK, "ADMOB FB")]
+    [InlineData(AdsRequestType.FACEBOOK, "FB")]
+    [InlineData(AdsRequestType.ADMOB, "ADMOB")]
+    [InlineData(AdsRequestType.RANDOM, "ADMOB FB")] // the stored main network, AdMob, goes first
+    public void RequestType_OrdersTheNetworks_AndAFailedFirstFallsBackToTheSecond(AdsRequestType type, string order)
+    {
+        var networks = order.Split(' ');
+        var first = networks[0] == "FB" ? AdsConfig.Facebook : AdsConfig.AdMob;
+        var id = first.InterstitialPlatformID.IosId;
+        Ads.Init();
+        Engine.Platform = RuntimePlatform.IPhonePlayer;
+        first.InterstitialPlatformID.IosId = "";
+        PlayerPrefs.SetString("MainAd", "ADMOB");
+        try
+        {
+            Ads.RequestType = type;
+            Ads.RequestBanner();
+            var answers = new List<bool>();
+            Ads.RequestInterstitial(answers.Add);
+            Assert.True(Engine.RunUntil(() => answers.Count > 0));
+            Engine.Run(0.2f);
+
+            Assert.Equal(networks, Log.Where(l => l.EndsWith("INTER REQUEST")).Select(l => l.Split(' ')[0]));
+            Assert.Contains($"{networks[0]} INTER FAILED No fill", Log);
+            // The caller hears only the last network's answer.
+            Assert.Equal(new[] { networks.Length == 2 }, answers);
+            Assert.Equal(networks.Length == 2, Ads.IsInterstitialLoaded);
+            Assert.Equal(networks[^1], Ads.CurrentInterstitialController.Source.ToString());
+            if (networks.Length == 2)
+            {
+                bool closed = false;
+                Ads.ShowInterstitial(null, () => closed = true);
+                Assert.True(Engine.RunUntil(() => closed));
+                Assert.Contains($"{networks[1]} INTER IMPRESSION", Log);
+            }
+        }
+        finally
+        {
+            first.InterstitialPlatformID.IosId = id;
+        }
+    }
+
+    [Fact]
+    public void DisableAds_SwapsInPlaceholdersButKeepsRewarded_AndStaysSoAfterARestart()
+    {
+        GlobalAds.Init(new DefauldGlobalAdController());
+        GlobalAds.AdsEnable = false;
+        Assert.IsType<AdDisableBanner>(Ads.Facebook.Banner);
+        Assert.IsType<AdDisableInterstitial>(Ads.AdMob.Interstitial);
+        Assert.IsType<AdMobReward>(Ads.AdMob.Reward);
+        bool? answer = null;
+        Ads.RequestInterstitial(r => answer = r);
+        Assert.False(answer);
+
+        NewStart(Engine.PersistentDataPath);
+        GlobalAds.Init(new DefauldGlobalAdController());
+        Assert.True(Ads.AdsDisabled);
+        Assert.IsType<AdDisableInterstitial>(Ads.Facebook.Interstitial);
+        Assert.IsType<AdDisableBanner>(Ads.AdMob.Banner);
+        Assert.IsType<FacebookRewarded>(Ads.Facebook.Reward);
+
+        GlobalAds.AdsEnable = true;
+        Assert.IsType<FacebookInterstitial>(Ads.Facebook.Interstitial);
+        NewStart(Engine.PersistentDataPath);
+        GlobalAds.Init(new DefauldGlobalAdController());
+        Assert.False(Ads.AdsDisabled);
+        Assert.IsType<AdMobInterstitial>(Ads.AdMob.Interstitial);
+        Assert.IsType<FacebookBanner>(Ads.Facebook.Banner);
+        Assert.True(Engine.RunUntil(() => GlobalAds.IsInterstitialAdLoaded && BannerShown()));
+    }
+
+    [Fact]
+    public void RemoveAdsButton_StaysUnpaidOnClick_AndOnPurchasedDisablesAdsAndHides()
+    {
+        GlobalAds.Init(new DefauldGlobalAdController());
+        var button = new GameObject("RemoveAds");
+        button.AddComponent<Button>();
+        button.AddComponent<RemoveAdsButton>();
+        Assert.True(Engine.Click("RemoveAds"));
+        Engine.Step();
+        Assert.False(Purchaser.Instance.Purchased);
+        Assert.False(Ads.AdsDisabled);
+        Assert.True(button.activeSelf);
+
+        // The store's answer to a purchase.
+        Purchaser.Instance.OnPurchased();
+        Assert.True(Ads.AdsDisabled);
+        Assert.IsType<AdDisableInterstitial>(Ads.Facebook.Interstitial);
+        Assert.False(button.activeSelf);
+    }
+}
