@@ -30,18 +30,18 @@ namespace SydaRo
 
         public static void Init()
         {
-            // AdListener is replaced on every call, and on Android each new listener is handed to
-            // the activity, so the controller that subscribes to it hears the ad events.
+            // AdListener is replaced on every call, but only the listener from the first Android
+            // call reaches the activity, because later calls return at the _inited check.
             AdListener = new UnityAdListener();
 
             if (_enabled)
             {
-                if (!_inited)
-                {
-                    _unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                    _unityActivity = _unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
-                }
+                if (_inited)
+                    return;
 
+
+                _unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                _unityActivity = _unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
                 _unityActivity.Call("setUnityAdCallback", AdListener);
                 _inited = true;
                 

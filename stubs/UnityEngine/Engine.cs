@@ -36,6 +36,7 @@ namespace UnityEngine.StandIn
 
 		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static bool PointerOverUI { get; set; }
+		public static NetworkReachability? InternetReachability { get; set; }
 		public static IReadOnlyList<Exception> Exceptions => exceptions;
 		public static void ClearExceptions() => exceptions.Clear();
 
@@ -64,7 +65,7 @@ namespace UnityEngine.StandIn
 			mouseWanted = mouseHeld = mouseDown = mouseUp = false; keysNext.Clear(); keysNow.Clear(); PointerOverUI = false;
 			while (context.queue.TryDequeue(out _)) { }
 			exceptions.Clear(); PlayerPrefs.Forget(); Physics.touching.Clear(); Random.InitState(0);
-			Platform = RuntimePlatform.LinuxPlayer; Application.lastOpenedURL = null;
+			Platform = RuntimePlatform.LinuxPlayer; InternetReachability = null; Application.lastOpenedURL = null;
 			SynchronizationContext.SetSynchronizationContext(prev);
 		}
 

@@ -73,8 +73,8 @@ namespace UnityEngine
 		public static string version => "1.0";
 		public static string persistentDataPath => Engine.PersistentDataPath;
 		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-		public static NetworkReachability internetReachability =>
-			NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+		public static NetworkReachability internetReachability => Engine.InternetReachability ??
+			(NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable);
 
 		public static SystemLanguage systemLanguage
 		{

@@ -1,5 +1,4 @@
 using AdsSystem;
-using System.Reflection;
 using GlobalAdsService;
 using PurchasingSystem;
 using SessionSystem;
@@ -14,7 +13,7 @@ public class AdsTests : IDisposable
 
     public AdsTests()
     {
-        NewStart(Directory.CreateTempSubdirectory("ads").FullName);
+        TestRun.NewRun();
         AdsLogger.OnLogEvent += Logged;
         AdsLogger.OnLogEventWithPlacement += LoggedWithPlacement;
         AdsLogger.OnLogEventWithErrorAndPlacement += LoggedWithError;
@@ -31,20 +30,6 @@ public class AdsTests : IDisposable
     private void Logged(string source, string type, string @event) => Log.Add($"{source} {type} {@event}");
     private void LoggedWithPlacement(string source, string type, string @event, string id) => Logged(source, type, @event);
     private void LoggedWithError(string source, string type, string @event, string error, string id) => Logged(source, type, $"{@event} {error}");
-
-    /// <summary>
-    /// The game started on a device whose PlayerPrefs live in dir: the engine and Ads start over
-    /// (as off Android), and the singletons the reset destroyed may be made again.
-    /// </summary>
-    private static void NewStart(string dir)
-    {
-        Engine.Reset();
-        Engine.PersistentDataPath = dir;
-        typeof(Ads).GetField("_inited", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-        Ads.RequestType = AdsRequestType.FACEBOOK_ADMOB;
-        foreach (var singleton in new[] { typeof(CrossSceneSingelton<ApplicationStates>), typeof(CrossSceneSingelton<Purchaser>) })
-            singleton.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-    }
 
     private bool BannerShown() => Log.Any(l => l.EndsWith("BANNER SHOW"));
 
@@ -203,7 +188,7 @@ public class AdsTests : IDisposable
         Ads.RequestInterstitial(r => answer = r);
         Assert.False(answer);
 
-        NewStart(Engine.PersistentDataPath);
+        TestRun.NewRun(Engine.PersistentDataPath);
         GlobalAds.Init(new DefauldGlobalAdController());
         Assert.True(Ads.AdsDisabled);
         Assert.IsType<AdDisableInterstitial>(Ads.Facebook.Interstitial);
@@ -212,7 +197,7 @@ public class AdsTests : IDisposable
 
         GlobalAds.AdsEnable = true;
         Assert.IsType<FacebookInterstitial>(Ads.Facebook.Interstitial);
-        NewStart(Engine.PersistentDataPath);
+        TestRun.NewRun(Engine.PersistentDataPath);
         GlobalAds.Init(new DefauldGlobalAdController());
         Assert.False(Ads.AdsDisabled);
         Assert.IsType<AdMobInterstitial>(Ads.AdMob.Interstitial);
@@ -238,5 +223,35 @@ public class AdsTests : IDisposable
         Assert.True(Ads.AdsDisabled);
         Assert.IsType<AdDisableInterstitial>(Ads.Facebook.Interstitial);
         Assert.False(button.activeSelf);
+    }
+
+    [Fact]
+    public void TestScreenShowsEachAdThroughItsButtons_ShowButtonsGreyWhileLoaded()
+    {
+        Scenes.Start("Test");
+        var test = UnityEngine.Object.FindObjectOfType<Test>();
+        var grey = new Color(.5f, .5f, .5f, 1);
+        Color[] Shows() => new[] { test._showReward.image.color, test._showInterstitial.image.color };
+        Assert.True(Engine.RunUntil(() => GlobalAds.IsRewardAdLoaded && GlobalAds.IsInterstitialAdLoaded && BannerShown()));
+        Engine.Step();
+        Assert.All(Shows(), c => Assert.Equal(grey, c));
+
+        // Off Android the client trust check drops the load buttons' requests.
+        Log.Clear();
+        foreach (var load in new[] { "LoadReward", "LoadBanner", "LoadInterstitial" })
+            Assert.True(Engine.Click(load));
+        Engine.Run(0.5f);
+        Assert.Empty(Log);
+
+        // A banner loaded but not shown, for the show button.
+        GlobalAds.HideBannerAd();
+        Ads.RequestBanner();
+        Assert.True(Engine.RunUntil(() => Log.Contains("FB BANNER LOADED")));
+        foreach (var show in new[] { "ShowBanner", "ShowRewarded", "ShowInterstitial" })
+            Assert.True(Engine.Click(show));
+        Assert.Equal(new[] { "FB BANNER SHOW", "FB REWARDED SHOW", "FB INTER SHOW" }, Log.Where(l => l.EndsWith(" SHOW")));
+        Assert.True(Engine.RunUntil(() => Shows().All(c => c == Color.white)));
+        // Closed ads are replaced, and the buttons grey again.
+        Assert.True(Engine.RunUntil(() => Shows().All(c => c == grey)));
     }
 }

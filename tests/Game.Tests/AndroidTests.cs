@@ -1,6 +1,5 @@
 // Jobs 18 (NextCountToRate), 22 (GalrotorGlobalAdsDefauld), 28 (native logger) and 29 (Android bridges):
 // on the Android platform they reach the device stand-in of stubs/Android; off Android they stay inert.
-using System.Reflection;
 using GlobalAdsService;
 using RateUsSystem;
 using SydaRo;
@@ -25,16 +24,8 @@ namespace Game.Tests
         /// </summary>
         void Start(bool android)
         {
-            Engine.Reset();
-            Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            TestRun.NewRun();
             Engine.Platform = android ? RuntimePlatform.Android : RuntimePlatform.LinuxPlayer;
-            foreach (var (type, field) in new[] { (typeof(Galrotor), "_inited"), (typeof(RateUS), "_count"), (typeof(RateUS), "_showedOnce"),
-                (typeof(CrossSceneSingelton<UnityErrorTracker>), "applicationIsQuitting"), (typeof(CrossSceneSingelton<SessionSystem.ApplicationStates>), "applicationIsQuitting"),
-                (typeof(CrossSceneSingelton<TimeScaler>), "applicationIsQuitting") })
-            {
-                var f = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static);
-                f.SetValue(null, Activator.CreateInstance(f.FieldType));
-            }
             _log.Clear();
         }
 
@@ -52,8 +43,6 @@ namespace Game.Tests
 
             Start(android: true);
             PlayerPrefs.SetInt("IS_FIRST_START", 0);
-            // A strategy swapped in again through GlobalAds must hear the activity too.
-            GlobalAds.Init(new GalrotorGlobalAdsDefauld());
             GlobalAds.Init(new GalrotorGlobalAdsDefauld());
             Assert.True(Engine.RunUntil(() => GlobalAds.IsRewardAdLoaded && GlobalAds.IsInterstitialAdLoaded, 5));
             Assert.Contains("ANDROID: showBanner(shown)", _log);

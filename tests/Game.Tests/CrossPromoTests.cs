@@ -1,5 +1,3 @@
-using System.Net;
-using System.Reflection;
 using CrossPromoSystem;
 using CrossPromoSystem.Log;
 using GlobalAdsService;
@@ -11,17 +9,14 @@ using Xunit;
 
 public class CrossPromoTests : IDisposable
 {
-    private static readonly WebProxy Proxy = new WebProxy();
     private readonly LocalServer _server = new LocalServer();
     private readonly string _dir = Directory.CreateTempSubdirectory("crosspromo").FullName;
     private readonly List<string> _log = new List<string>();
 
     public CrossPromoTests()
     {
-        NewRun();
-        // One proxy object for the run: the engine's WWW keeps the proxy of its first request.
-        Proxy.Address = new Uri("http://127.0.0.1:" + _server.Start(0));
-        HttpClient.DefaultProxy = WebRequest.DefaultWebProxy = Proxy;
+        TestRun.NewRun(_dir);
+        TestRun.Serve(_server);
         CrossPromoLogger.OnLogTypedEventWithAppName += Log;
     }
 
@@ -49,21 +44,6 @@ public class CrossPromoTests : IDisposable
         return result;
     }
 
-    /// <summary>
-    /// The game started again on the same device: the engine and the static state start over,
-    /// PlayerPrefs and files stay in _dir.
-    /// </summary>
-    private void NewRun()
-    {
-        Engine.Reset();
-        Engine.PersistentDataPath = _dir;
-        foreach (var field in typeof(CrossPromo).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-        var singleton = typeof(CrossSceneSingelton<ApplicationStates>);
-        singleton.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-        singleton.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-    }
-
     [Fact]
     public void RequestAnswersFromBundledEntryThenServiceThenItsFileElseFails()
     {
@@ -77,13 +57,13 @@ public class CrossPromoTests : IDisposable
 
         // Service down: the next run answers from the saved list.
         _server.Stop();
-        NewRun();
+        TestRun.NewRun(_dir);
         CrossPromo.Init();
         Assert.True(Request(new BaseCrossPromoRequestController().RequestVideoInCut));
 
         // Neither service nor file: a failed load.
         File.Delete(Path.Combine(_dir, "12adinfo.json"));
-        NewRun();
+        TestRun.NewRun(_dir);
         CrossPromo.Init();
         Assert.False(Request(new BaseCrossPromoRequestController().RequestVideoInCut));
         Assert.False(CrossPromo.VideoIncutLoaded);
@@ -147,5 +127,37 @@ public class CrossPromoTests : IDisposable
         GlobalAds.CloseVideoInCutCrossPromo();
         Assert.False(GlobalAds.IsVideoInCutCrossPromoShown);
         Assert.Equal(new[] { "shown", "closed" }, events);
+    }
+
+    [Fact]
+    public void TestAdScreenKeepsTheTypedIdentifier_RequestsShowsAndHides_AndRestarts()
+    {
+        Scenes.Start("TestAd");
+        Assert.True(Engine.RunUntil(() => CrossPromo.VideoIncutLoaded, 600));
+        Assert.True(Engine.Type("Identifier", "com.example.bubblefarm"));
+        Assert.True(Engine.Click("ShowVideo"));
+        Assert.True(CrossPromo.VideoIncutIsShown);
+        Assert.True(Engine.Click("HideVideo"));
+        Assert.False(CrossPromo.VideoIncutIsShown);
+
+        var screen = UnityEngine.Object.FindObjectOfType<TestAd>();
+        Assert.True(Engine.Click("RestartScene"));
+        Engine.Step();
+        Assert.True(screen == null);
+        Assert.Equal("com.example.bubblefarm", UnityEngine.Object.FindObjectOfType<TestAd>().InputField.text);
+        Assert.Equal("com.example.bubblefarm", CrossPromo.Identifier);
+
+        // The first press loads the bundled entry at once, before its handler is attached; the
+        // second shows the service's entry once loaded. The restarted screen's in-cut is prepared.
+        Assert.True(Engine.Click("ShowInter"));
+        Assert.True(Engine.Click("ShowInter"));
+        Assert.True(Engine.RunUntil(() => CrossPromo.InterstitiaIsShown, 600));
+        Assert.True(Engine.Click("HideInter"));
+        Assert.False(CrossPromo.InterstitiaIsShown);
+        // The kept identifier reached the service, which offers this app another game's in-cut.
+        var video = Path.Combine(_dir, "23ENTowerStackSMALL.mp4");
+        Assert.True(Engine.RunUntil(() => File.Exists(video) && new FileInfo(video).Length == 64, 600));
+        Assert.Equal(new[] { "INCUT LOADED BlockRacer", "INCUT SHOWED BlockRacer", "INCUT HIDED BlockRacer", "INTER LOADED SkyJumper",
+            "INCUT LOADED TowerStack", "INTER LOADED BlockRacer", "INTER SHOWED BlockRacer", "INTER HIDED BlockRacer" }, _log.Distinct());
     }
 }

@@ -244,7 +244,6 @@ public class GameJobsTests
     public void RatePopupPausesTheGameFewerStarsThankAndFiveOpenTheStoreOnce()
     {
         Start();
-        typeof(RateUS).GetField("_showedOnce", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         RateUS.ShowRatePopup();
         var ui = Object.FindObjectOfType<RateUIController>();
         Engine.Run(2.5f);

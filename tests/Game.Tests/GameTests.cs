@@ -178,6 +178,27 @@ public class GameTests
     }
 
     [Fact]
+    public void EveryThirdLossShowsTheLoadedInterstitial()
+    {
+        Start("AppPreLoading", cars: 1);
+        Assert.True(Engine.RunUntil(() => Game != null && Level != null && GlobalAds.IsInterstitialAdLoaded, 20));
+        PlayWithTrainAt(190);
+        for (int loss = 1; loss <= 3; loss++)
+        {
+            if (loss > 1)
+            {
+                Assert.True(Engine.Click("RestartGame"));
+                Engine.Run(1);
+                Assert.True(Engine.RunUntil(() => Math.Abs(Delta(Angle(Trains[0].transform), 190)) < 2, 60));
+                Hold(0.1f);
+            }
+            Assert.True(Engine.RunUntil(() => Game.losePanel.activeSelf, 5));
+            Assert.Equal(loss == 3 ? 1 : 0, log.Count(l => l.EndsWith("INTER : SHOW")));
+        }
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheSavedLevelWrapsOntoTheListAndPastTheEndPlaysOnFrom10To19()
     {
         Start(level: 25);

@@ -1,4 +1,3 @@
-using System.Reflection;
 using AdsSystem;
 using GameAnalytics;
 using SessionSystem;
@@ -19,8 +18,7 @@ public class LogTests : IDisposable
 
     public LogTests()
     {
-        Engine.Reset();
-        Engine.PersistentDataPath = Directory.CreateTempSubdirectory("logs").FullName;
+        TestRun.NewRun();
         Application.logMessageReceived += OnLine;
     }
 
@@ -83,9 +81,6 @@ public class LogTests : IDisposable
     [Fact]
     public void ErrorTrackerReportsEachErrorAndExceptionStackOnce()
     {
-        // An earlier Engine.Reset destroyed the last tracker, whose OnDestroy marks the app as quitting.
-        var singleton = typeof(CrossSceneSingelton<UnityErrorTracker>);
-        singleton.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         UnityErrorTracker.Instance.OnLogError += (type, error, stack) => _heard.Add(type + " " + error);
         Engine.Step();
 

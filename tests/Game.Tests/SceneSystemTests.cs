@@ -26,8 +26,7 @@ public class SceneSystemTests
 
     public SceneSystemTests()
     {
-        Engine.Reset();
-        Engine.PersistentDataPath = Directory.CreateTempSubdirectory("scenes").FullName;
+        TestRun.NewRun();
         foreach (var name in new[] { "Loading", "Game", "Main", "MainMenu" })
             Engine.RegisterScene(name, () => new GameObject(name).AddComponent<SceneMark>());
         SceneController.Init(new ScenesLoader());

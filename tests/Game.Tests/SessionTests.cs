@@ -1,4 +1,3 @@
-using System.Reflection;
 using SessionSystem;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -12,7 +11,7 @@ public class SessionTests : IDisposable
 
     public SessionTests()
     {
-        NewRun();
+        TestRun.NewRun(_dir);
         SessionLogger.OnLogEvent += Report;
     }
 
@@ -24,22 +23,6 @@ public class SessionTests : IDisposable
 
     private void Report(string all, string day, string number) => _reports.Add(all + "/" + day + "/" + number);
 
-    /// <summary>
-    /// The game started again on the same device: the engine and SessionContoller's per-run state
-    /// start over, PlayerPrefs stay in _dir.
-    /// </summary>
-    private void NewRun()
-    {
-        Engine.Reset();
-        Engine.PersistentDataPath = _dir;
-        foreach (var field in typeof(SessionContoller).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-        SessionContoller.NumberDay = 1;
-        var singleton = typeof(CrossSceneSingelton<ApplicationStates>);
-        singleton.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-        singleton.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-    }
-
     [Fact]
     public void SessionsCountOncePerRunAndTheDayCountStartsAtOneOnANewDay()
     {
@@ -50,14 +33,14 @@ public class SessionTests : IDisposable
         // The next run reads back the day it counted under.
         Assert.Equal(DateTime.Now.Date, DateTime.Parse(PlayerPrefs.GetString("DAY_OF_SESSION")).Date);
 
-        NewRun();
+        TestRun.NewRun(_dir);
         Assert.Equal(2, SessionContoller.SessionAll);
         Assert.Equal(2, SessionContoller.SessionDay());
         Assert.Equal(2, SessionContoller.SessionDay());
 
         // A run on the next day.
         PlayerPrefs.SetString("DAY_OF_SESSION", DateTime.Now.AddDays(-1).ToString());
-        NewRun();
+        TestRun.NewRun(_dir);
         Assert.Equal(3, SessionContoller.SessionAll);
         Assert.Equal(1, SessionContoller.SessionDay());
         Assert.Equal(1, SessionContoller.SessionDay());
@@ -146,7 +129,7 @@ public class SessionTests : IDisposable
         new DateTracker("bonus").SetEndTime(2);
         new DateTracker("bonus").SetStartTime(start);
 
-        NewRun();
+        TestRun.NewRun(_dir);
         var tracker = new DateTracker("bonus");
         Assert.False(tracker.TimeEnded);
         Assert.InRange(tracker.TimeUntilSaveEnd.TotalMinutes, 119, 120);

@@ -1,4 +1,12 @@
+using System.Net;
 using System.Reflection;
+using AdsSystem;
+using CrossPromoSystem;
+using PurchasingSystem;
+using RateUsSystem;
+using Server;
+using SessionSystem;
+using SydaRo;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -13,15 +21,46 @@ public static class TestRun
 
     static TestRun() => Application.logMessageReceived += (text, stack, type) => log.Add(text);
 
+    // One proxy object for the run: the engine's WWW keeps the proxy of its first request.
+    static readonly WebProxy proxy = new WebProxy();
+
+    // Starts the local promo/levels server and points the game's web requests at it; gives its port.
+    public static int Serve(LocalServer server)
+    {
+        var port = server.Start(0);
+        proxy.Address = new Uri("http://127.0.0.1:" + port);
+        HttpClient.DefaultProxy = WebRequest.DefaultWebProxy = proxy;
+        return port;
+    }
+
+    // A new process of the game on a device whose PlayerPrefs and files live in dir (a fresh folder
+    // by default): the engine starts over and so does the run-once static state the game keeps.
+    public static void NewRun(string dir = null)
+    {
+        Engine.Reset();
+        Engine.PersistentDataPath = dir ?? Directory.CreateTempSubdirectory("game").FullName;
+        const BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
+        // Engine.Reset destroyed the singletons, whose OnDestroy marks the app as quitting.
+        foreach (var t in new[] { typeof(ApplicationStates), typeof(TimeScaler), typeof(Purchaser), typeof(UnityErrorTracker) })
+        {
+            var singleton = typeof(CrossSceneSingelton<>).MakeGenericType(t);
+            singleton.GetField("applicationIsQuitting", statics).SetValue(null, false);
+            singleton.GetField("_instance", statics).SetValue(null, null);
+        }
+        foreach (var t in new[] { typeof(CrossPromo), typeof(SessionContoller) })
+            foreach (var field in t.GetFields(statics))
+                field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+        SessionContoller.NumberDay = 1;
+        foreach (var (t, name, value) in new (Type, string, object)[] { (typeof(Ads), "_inited", false), (typeof(Galrotor), "_inited", false), (typeof(AdManagerGalrotor), "_inited", false),
+            (typeof(RateUS), "_count", 0), (typeof(RateUS), "_showedOnce", false), (typeof(GameManager), "s_timeToInter", 0) })
+            t.GetField(name, statics).SetValue(null, value);
+        Ads.RequestType = AdsRequestType.FACEBOOK_ADMOB;
+    }
+
     // Starts a scene of the game on fresh PlayerPrefs; the Game scene's GameManager gets the car budget `cars`.
     public static void Start(string scene = "Game", int level = 0, int cars = 40, int car = 0, int audio = 1)
     {
-        Engine.Reset();
-        Engine.PersistentDataPath = Directory.CreateTempSubdirectory("game").FullName;
-        foreach (var t in new[] { typeof(CrossSceneSingelton<SessionSystem.ApplicationStates>), typeof(CrossSceneSingelton<TimeScaler>), typeof(CrossSceneSingelton<PurchasingSystem.Purchaser>) })
-            t.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-        // The ads facade inits once a process, and its ads died with the last engine session: start it anew.
-        typeof(AdsSystem.Ads).GetField("_inited", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        NewRun();
         PlayerPrefs.SetInt("Level", level);
         PlayerPrefs.SetInt("Car", car);
         PlayerPrefs.SetInt("Audio", audio);
