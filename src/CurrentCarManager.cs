@@ -161,7 +161,7 @@ public class CurrentCarManager : MonoBehaviour {
 
 	public void ResetBoughtCars() {
 		for (int i = 1; i < avaialableCars.Count; i++) {
-			PlayerPrefs.SetInt("Car"+i, 0);
+			SetCarBought(i, false);
 		}
 	}
 

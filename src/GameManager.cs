@@ -1152,10 +1152,6 @@ public class GameManager : MonoBehaviour
 
     private IEnumerator WinGame(bool isFinal = false)
     {
-        // Throws if no car has parked. FinishParking can also be reached from the U key with an
-        // empty list.
-        var lastCarParked = carsParked[carsParked.Count - 1];
-
         var ground = GetCurrentPlatform().platform.GetComponent<GroundBehaviour>();
 
         if (ground != null)

@@ -132,7 +132,6 @@ namespace SceneSystem
                 foreach (var signaledAction in signaledActions)
                 {
                     _unloadedSceneCallbacks.Remove(signaledAction);
-                    _sceneProgrees.Remove(signaledAction);
                 }
             }
 

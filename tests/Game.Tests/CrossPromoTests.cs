@@ -157,7 +157,11 @@ public class CrossPromoTests : IDisposable
         // The kept identifier reached the service, which offers this app another game's in-cut.
         var video = Path.Combine(_dir, "23ENTowerStackSMALL.mp4");
         Assert.True(Engine.RunUntil(() => File.Exists(video) && new FileInfo(video).Length == 64, 600));
-        Assert.Equal(new[] { "INCUT LOADED BlockRacer", "INCUT SHOWED BlockRacer", "INCUT HIDED BlockRacer", "INTER LOADED SkyJumper",
-            "INCUT LOADED TowerStack", "INTER LOADED BlockRacer", "INTER SHOWED BlockRacer", "INTER HIDED BlockRacer" }, _log.Distinct());
+        // The restarted in-cut's download and the interstitial's race: each keeps its own order.
+        var log = _log.Distinct().ToList();
+        Assert.Equal(new[] { "INCUT LOADED BlockRacer", "INCUT SHOWED BlockRacer", "INCUT HIDED BlockRacer" }, log.Take(3));
+        Assert.Equal(new[] { "INCUT LOADED TowerStack" }, log.Skip(3).Where(e => e.StartsWith("INCUT")));
+        Assert.Equal(new[] { "INTER LOADED SkyJumper", "INTER LOADED BlockRacer", "INTER SHOWED BlockRacer", "INTER HIDED BlockRacer" },
+            log.Skip(3).Where(e => e.StartsWith("INTER")));
     }
 }

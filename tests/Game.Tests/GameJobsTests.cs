@@ -89,13 +89,19 @@ public class GameJobsTests
         Assert.Equal(1000, Cars.points);
         Click("ShopLogoPress");
         Assert.Equal(11000, Cars.points);
-        Click("Car 3");
+        Click("Car 4");
         Click("ReturnToMenu");
         Click("LogoPress", 10);
         Assert.Equal(4, PlayerPrefs.GetInt("Level"));
         Click("LogoPress");
         Assert.Contains("Reset Game", log);
-        Assert.Equal((0, 0, 1000, 0), (PlayerPrefs.GetInt("Level"), Cars.carIndex, Cars.points, PlayerPrefs.GetInt("Car3")));
+        Assert.Equal((0, 0, 1000, 0), (PlayerPrefs.GetInt("Level"), Cars.carIndex, Cars.points, PlayerPrefs.GetInt("Car4")));
+        // The reset cars are unbought at once: the Bus costs its 2000 coins again.
+        Click("ShowCarShop");
+        Assert.Equal(Color.gray, Background(4));
+        Click("Car 4");
+        Assert.True(Shows("You need 2000 coins."));
+        Assert.Equal(0, Cars.carIndex);
 
         Start(level: 4);
         Cars.points = 5;
@@ -106,6 +112,13 @@ public class GameJobsTests
         Start();
         PlayWithTrainAt(340);
         Engine.Run(3);
+        Engine.PressKey(KeyCode.U);
+        Assert.True(Engine.RunUntil(() => PlayerPrefs.GetInt("Level") == 1, 5));
+        Assert.Empty(Engine.Exceptions);
+
+        // Before any car has parked the level finishes all the same.
+        Start();
+        Engine.Run(1);
         Engine.PressKey(KeyCode.U);
         Assert.True(Engine.RunUntil(() => PlayerPrefs.GetInt("Level") == 1, 5));
         Assert.Empty(Engine.Exceptions);

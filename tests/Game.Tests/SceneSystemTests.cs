@@ -48,7 +48,16 @@ public class SceneSystemTests
     public void SceneControllerLoadsReloadsAndUnloadsWithoutAScreen()
     {
         Assert.Equal(new[] { "+Game", "done" }, Do(done => SceneController.LoadScene(ScenesName.Game, onLoadedCallback: done)));
-        Assert.Equal(new[] { "-Game", "+Game", "done" }, Do(done => SceneController.ReLoadScene(ScenesName.Game, onLoadedCallback: done)));
+        // Between the unload and the new load, the progress is the new load's.
+        AsyncOperation reload = null;
+        Assert.Equal(new[] { "-Game", "+Game", "done" }, Do(done =>
+        {
+            SceneController.ReLoadScene(ScenesName.Game, onLoadedCallback: done);
+            Assert.True(Engine.RunUntil(() => !Loaded("Game")));
+            reload = SimpleSceneManager.GetLoadingAsyncOperation(ScenesName.Game);
+            Assert.Equal(reload.progress, SceneController.GetProgress(ScenesName.Game));
+        }));
+        Assert.True(reload.isDone);
         Assert.Equal(new[] { "-Game", "done" }, Do(done => SceneController.UnLoadScene(ScenesName.Game, onLoadedCallback: done)));
         Assert.False(Loaded("Game"));
     }
