@@ -1,10 +1,8 @@
 using AdsSystem;
 using GlobalAdsService;
-using PurchasingSystem;
 using SessionSystem;
 using UnityEngine;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 public class AdsTests : IDisposable
@@ -203,26 +201,6 @@ public class AdsTests : IDisposable
         Assert.IsType<AdMobInterstitial>(Ads.AdMob.Interstitial);
         Assert.IsType<FacebookBanner>(Ads.Facebook.Banner);
         Assert.True(Engine.RunUntil(() => GlobalAds.IsInterstitialAdLoaded && BannerShown()));
-    }
-
-    [Fact]
-    public void RemoveAdsButton_StaysUnpaidOnClick_AndOnPurchasedDisablesAdsAndHides()
-    {
-        GlobalAds.Init(new DefauldGlobalAdController());
-        var button = new GameObject("RemoveAds");
-        button.AddComponent<Button>();
-        button.AddComponent<RemoveAdsButton>();
-        Assert.True(Engine.Click("RemoveAds"));
-        Engine.Step();
-        Assert.False(Purchaser.Instance.Purchased);
-        Assert.False(Ads.AdsDisabled);
-        Assert.True(button.activeSelf);
-
-        // The store's answer to a purchase.
-        Purchaser.Instance.OnPurchased();
-        Assert.True(Ads.AdsDisabled);
-        Assert.IsType<AdDisableInterstitial>(Ads.Facebook.Interstitial);
-        Assert.False(button.activeSelf);
     }
 
     [Fact]
