@@ -78,51 +78,24 @@ namespace UniRx
 
 	public static class DisposableExtensions
 	{
-		public static T AddTo<T>(this T disposable, ICollection<IDisposable> container) where T : IDisposable
+		public static T AddTo<T>(this T disposable, CompositeDisposable container) where T : IDisposable
 		{
 			container.Add(disposable);
 			return disposable;
 		}
 	}
 
-	// Disposes what it holds on Dispose; anything added afterwards is disposed at once.
-	public sealed class CompositeDisposable : ICollection<IDisposable>, IDisposable
+	// Disposes what it holds on Dispose.
+	public sealed class CompositeDisposable : IDisposable
 	{
 		readonly List<IDisposable> items = new List<IDisposable>();
-		bool disposed;
 
-		public int Count => items.Count;
-		public bool IsReadOnly => false;
-
-		public void Add(IDisposable item)
-		{
-			if (disposed) item.Dispose();
-			else items.Add(item);
-		}
-
-		public bool Remove(IDisposable item)
-		{
-			if (!items.Remove(item)) return false;
-			item.Dispose();
-			return true;
-		}
-
-		public void Clear()
-		{
-			var old = items.ToArray();
-			items.Clear();
-			foreach (var item in old) item.Dispose();
-		}
+		public void Add(IDisposable item) => items.Add(item);
 
 		public void Dispose()
 		{
-			disposed = true;
-			Clear();
+			foreach (var item in items) item.Dispose();
+			items.Clear();
 		}
-
-		public bool Contains(IDisposable item) => items.Contains(item);
-		public void CopyTo(IDisposable[] array, int arrayIndex) => items.CopyTo(array, arrayIndex);
-		public IEnumerator<IDisposable> GetEnumerator() => items.GetEnumerator();
-		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 	}
 }
