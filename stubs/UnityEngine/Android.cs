@@ -101,7 +101,6 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) => Result<T>(CallMethod(methodName, false, args));
 		public void CallStatic(string methodName, params object[] args) => CallMethod(methodName, true, args);
 		public T CallStatic<T>(string methodName, params object[] args) => Result<T>(CallMethod(methodName, true, args));
-		public T Get<T>(string fieldName) => Result<T>(GetMember(fieldName, false));
 		public T GetStatic<T>(string fieldName) => Result<T>(GetMember(fieldName, true));
 		public void Dispose() { }
 	}

@@ -17,14 +17,12 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool loop, mute;
-		bool playing, paused;
+		public float volume = 1f;
+		bool playing;
 		[System.NonSerialized] public AudioClip lastOneShot;
-		public bool isPlaying => playing && !paused && isActiveAndEnabled;
-		public void Play() { if (!isActiveAndEnabled) return; playing = true; paused = false; }
-		public void Stop() { playing = false; paused = false; }
-		public void Pause() => paused = true;
+		public bool isPlaying => playing && isActiveAndEnabled;
+		public void Play() { if (!isActiveAndEnabled) return; playing = true; }
+		public void Stop() => playing = false;
 		public void PlayOneShot(AudioClip clip) { if (isActiveAndEnabled) lastOneShot = clip; }
 		public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
 	}

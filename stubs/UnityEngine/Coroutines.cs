@@ -69,7 +69,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			task = Task.Run(async () =>
 			{
 				try
@@ -82,7 +81,6 @@ namespace UnityEngine
 			});
 		}
 
-		public string url { get; }
 		public bool isDone => task.IsCompleted;
 		public override bool keepWaiting => !task.IsCompleted;
 		public string error => isDone ? task.Result.error : null;

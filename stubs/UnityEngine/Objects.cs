@@ -32,8 +32,6 @@ namespace UnityEngine
 		internal virtual Object InstantiateAsset() => (Object)MemberwiseClone();
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false, null, default);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays, null, default);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, false, position, rotation);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, false, position, rotation);
 
@@ -78,7 +76,6 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public string tag { get => m_Tag; set => m_Tag = value; }
 		public bool CompareTag(string tag) => m_Tag == tag;
-		public Scene scene => new Scene(m_Transform.root.gameObject.m_Scene);
 		public bool activeSelf => m_Active;
 		public bool activeInHierarchy => m_Active && (m_Transform.m_Parent is Transform p ? p.gameObject.activeInHierarchy : !asset);
 
@@ -94,7 +91,6 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType);
 
 		public T GetComponent<T>() { foreach (var c in components) if (c is T t) return t; return default; }
-		public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c)) return c; return null; }
 		public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c is T t) l.Add(t); return l.ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default; }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -115,19 +111,6 @@ namespace UnityEngine
 				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c) return c;
 			return default;
 		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (var g in Engine.objects)
-				if (!g.destroyed && g.activeInHierarchy && g.m_Transform.m_Parent is null)
-				{
-					if (g.name == name) return g;
-					if (name.StartsWith(g.name + "/") && g.m_Transform.Find(name.Substring(g.name.Length + 1)) is Transform t && t.gameObject.activeInHierarchy) return t.gameObject;
-				}
-			foreach (var g in Engine.objects)
-				if (!g.destroyed && g.activeInHierarchy && g.name == name) return g;
-			return null;
-		}
 	}
 
 	public class Component : Object
@@ -135,11 +118,8 @@ namespace UnityEngine
 		internal GameObject m_GameObject;
 		public GameObject gameObject => m_GameObject;
 		public Transform transform => m_GameObject.m_Transform;
-		public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
 		public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-		public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
@@ -175,7 +155,6 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.routines.ToArray()) if (c.owner == this && c.root == routine) Engine.End(c); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) Engine.End(routine); }
 		public void StopAllCoroutines() => Engine.StopRoutines(this);
 	}
 
@@ -188,7 +167,6 @@ namespace UnityEngine
 		internal List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-		public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
 		public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 		public Vector3 position
 		{
@@ -200,7 +178,7 @@ namespace UnityEngine
 			get => m_Parent is null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation;
 			set => m_LocalRotation = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+		public Vector3 eulerAngles => rotation.eulerAngles;
 		public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 up => rotation * Vector3.up;

@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
 	public class Collider : Component
 	{
@@ -49,7 +49,7 @@ namespace UnityEngine
 	{
 		public float mass = 1f, maxAngularVelocity = 7f;
 		public bool isKinematic;
-		public Vector3 velocity, angularVelocity;
+		public Vector3 angularVelocity;
 		[System.NonSerialized] public Vector3 force;
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => this.force += force;
@@ -71,8 +71,6 @@ namespace UnityEngine
 	{
 		internal Collision(Collider other) { collider = other; }
 		public Collider collider { get; }
-		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
 	}
 
 	internal static class Physics

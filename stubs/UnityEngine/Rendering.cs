@@ -25,7 +25,6 @@ namespace UnityEngine
 		readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
 		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 		readonly HashSet<string> keywords = new HashSet<string>();
-		readonly Dictionary<string, string> tags = new Dictionary<string, string>();
 		public Shader shader;
 		public int renderQueue = -1;
 
@@ -34,13 +33,11 @@ namespace UnityEngine
 		{
 			shader = source.shader; name = source.name; renderQueue = source.renderQueue;
 			colors = new Dictionary<int, Color>(source.colors); floats = new Dictionary<int, float>(source.floats);
-			keywords = new HashSet<string>(source.keywords); tags = new Dictionary<string, string>(source.tags);
+			keywords = new HashSet<string>(source.keywords);
 		}
 		internal override Object InstantiateAsset() => new Material(this);
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
-		public bool HasProperty(int id) => colors.ContainsKey(id) || floats.ContainsKey(id);
 		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
 		public Color GetColor(int id) => colors.TryGetValue(id, out var c) ? c : default;
 		public void SetColor(string name, Color c) => SetColor(Shader.PropertyToID(name), c);
@@ -49,15 +46,9 @@ namespace UnityEngine
 		public float GetFloat(int id) => floats.TryGetValue(id, out var f) ? f : 0f;
 		public void SetFloat(string name, float f) => SetFloat(Shader.PropertyToID(name), f);
 		public void SetFloat(int id, float f) => floats[id] = f;
-		public int GetInt(string name) => (int)GetFloat(name);
-		public int GetInt(int id) => (int)GetFloat(id);
 		public void SetInt(string name, int i) => SetFloat(name, i);
-		public void SetInt(int id, int i) => SetFloat(id, i);
 		public void EnableKeyword(string k) => keywords.Add(k);
 		public void DisableKeyword(string k) => keywords.Remove(k);
-		public bool IsKeywordEnabled(string k) => keywords.Contains(k);
-		public void SetOverrideTag(string tag, string value) { if (string.IsNullOrEmpty(value)) tags.Remove(tag); else tags[tag] = value; }
-		public string GetTag(string tag, bool searchFallbacks, string defaultValue = "") => tags.TryGetValue(tag, out var v) ? v : defaultValue;
 	}
 
 	public static class RenderSettings
@@ -68,10 +59,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		[SerializeField] Material[] m_Materials = new Material[0];
-		[SerializeField] bool m_Enabled = true;
-		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-		public Material sharedMaterial { get => m_Materials.Length > 0 ? m_Materials[0] : null; set => SetFirst(value); }
-		public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set => m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
 		public Material material
 		{
 			get { if (m_Materials.Length == 0) return null; return m_Materials[0] = Own(m_Materials[0]); }
@@ -80,7 +67,7 @@ namespace UnityEngine
 		public Material[] materials
 		{
 			get { for (int i = 0; i < m_Materials.Length; i++) m_Materials[i] = Own(m_Materials[i]); return (Material[])m_Materials.Clone(); }
-			set => sharedMaterials = value;
+			set => m_Materials = value == null ? new Material[0] : (Material[])value.Clone();
 		}
 		Material Own(Material m)
 		{
@@ -106,7 +93,7 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
+		public Mesh mesh { set => sharedMesh = value; }
 	}
 
 	public class Camera : Behaviour
@@ -163,22 +150,16 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		public float speed = 1f;
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-		[NonSerialized] public string lastPlayedState;
 		public void SetTrigger(string name) => parameters[name] = true;
 		public void SetBool(string name, bool value) => parameters[name] = value;
-		public void SetFloat(string name, float value) => parameters[name] = value;
 		public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-		public void Play(string stateName) => lastPlayedState = stateName;
 	}
 
 	[Serializable]
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
@@ -186,11 +167,9 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		[SerializeField] Keyframe[] m_Keys;
-		public AnimationCurve() : this(new Keyframe[0]) { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public Keyframe[] keys
 		{
-			get => (Keyframe[])m_Keys.Clone();
 			set { m_Keys = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
 		}
 		public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
@@ -217,6 +196,5 @@ namespace UnityEngine
 		bool playing;
 		public bool isPlaying => playing;
 		public void Play() => playing = true;
-		public void Stop() => playing = false;
 	}
 }

@@ -36,7 +36,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
+		public int fingerId { get; }
 	}
 
 	public static class Input
@@ -48,7 +48,7 @@ namespace UnityEngine
 		public static Touch[] touches => new Touch[0];
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
 	public enum SystemLanguage
 	{
@@ -58,7 +58,7 @@ namespace UnityEngine
 		Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
 	}
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
@@ -140,32 +140,25 @@ namespace UnityEngine
 		static JToken Get(string key, JTokenType type) => Data.TryGetValue(key, out var t) && t.Type == type ? t : null;
 
 		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static int GetInt(string key, int defaultValue = 0) => Get(key, JTokenType.Integer) is JToken t ? (int)t : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => Get(key, JTokenType.Float) is JToken t ? (float)t : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Get(key, JTokenType.String) is JToken t ? (string)t : defaultValue;
 		public static bool HasKey(string key) => Data.ContainsKey(key);
 		public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-		public static void DeleteAll() { Data.Clear(); Save(); }
 		public static void Save() => File.WriteAllText(FilePath, new JObject(Data.Select(kv => new JProperty(kv.Key, kv.Value))).ToString());
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null");
-		public static void Log(object message, Object context) => Log(message);
 		public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null");
-		public static void LogWarning(object message, Object context) => LogWarning(message);
 		public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null");
-		public static void LogError(object message, Object context) => LogError(message);
 		// The script's frames only, as Unity gives them: .NET's reflection frames change after a method's first calls.
 		public static void LogException(Exception exception)
 		{
 			Console.Error.WriteLine(exception.StackTrace);
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, Format(new StackTrace(exception, false)));
 		}
-		public static void LogException(Exception exception, Object context) => LogException(exception);
 
 		static void Write(LogType type, string condition, string stackTrace = null)
 		{
@@ -197,10 +190,7 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] m_Bytes;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
-		public byte[] bytes => m_Bytes;
 		public string text => new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8).ReadToEnd();
 		public override string ToString() => text;
 	}
@@ -211,7 +201,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, TextAsset> files = new Dictionary<string, TextAsset>();
 
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (Engine.resources.TryGetValue(path, out var o) && systemTypeInstance.IsInstanceOfType(o)) return o;
@@ -237,14 +226,7 @@ namespace UnityEngine
 			ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
 		};
 
-		public static string ToJson(object obj) => ToJson(obj, false);
 		public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
-		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-		public static object FromJson(string json, Type type)
-		{
-			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-			return JsonConvert.DeserializeObject(json, type, settings);
-		}
 		public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
 
 		sealed class FieldResolver : DefaultContractResolver

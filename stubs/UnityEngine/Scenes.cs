@@ -21,12 +21,9 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { this.data = data; }
 		public string name => data?.name;
 		public bool isLoaded => data != null && data.loaded;
-		public bool IsValid() => data != null;
 		public bool Equals(Scene other) => data == other.data;
 		public override bool Equals(object o) => o is Scene s && Equals(s);
 		public override int GetHashCode() => data?.handle ?? 0;
-		public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-		public static bool operator !=(Scene a, Scene b) => a.data != b.data;
 	}
 
 	public static class SceneManager
@@ -41,6 +38,5 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.LoadScene(sceneName, mode, false);
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.LoadScene(sceneName, mode, true);
 		public static AsyncOperation UnloadSceneAsync(string sceneName) => Engine.UnloadScene(Engine.loaded.Find(s => s.name == sceneName));
-		public static AsyncOperation UnloadSceneAsync(Scene scene) => Engine.UnloadScene(scene.data);
 	}
 }

@@ -56,7 +56,7 @@ namespace UnityEngine
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha = 1f;
-		public bool interactable = true, blocksRaycasts = true;
+		public bool blocksRaycasts = true;
 	}
 
 	public class RectTransform : Transform { }
@@ -110,15 +110,15 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] Graphic m_TargetGraphic;
 		public bool interactable = true;
-		public Graphic targetGraphic { get => m_TargetGraphic ??= GetComponent<Graphic>(); set => m_TargetGraphic = value; }
-		public Image image { get => targetGraphic as Image; set => m_TargetGraphic = value; }
+		public Graphic targetGraphic => m_TargetGraphic ??= GetComponent<Graphic>();
+		public Image image => targetGraphic as Image;
 	}
 
 	public class Button : Selectable
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-		public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+		public ButtonClickedEvent onClick => m_OnClick;
 	}
 
 	public class InputField : Selectable
@@ -126,7 +126,7 @@ namespace UnityEngine.UI
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		[SerializeField] string m_Text = "";
 		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+		public OnChangeEvent onValueChanged => m_OnValueChanged;
 		public string text
 		{
 			get => m_Text;
@@ -142,21 +142,8 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		[Serializable] public class SliderEvent : UnityEvent<float> { }
 		[SerializeField] float m_Value;
 		public float minValue = 0f, maxValue = 1f;
-		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public float value
-		{
-			get => m_Value;
-			set
-			{
-				float v = Mathf.Clamp(value, minValue, maxValue);
-				if (m_Value == v) return;
-				m_Value = v;
-				m_OnValueChanged.Invoke(v);
-			}
-		}
+		public float value { set => m_Value = Mathf.Clamp(value, minValue, maxValue); }
 	}
 }
