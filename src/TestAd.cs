@@ -35,18 +35,20 @@ public class TestAd : MonoBehaviour
 
         // The handler is attached after the request is made, so a load that completes
         // synchronously would not trigger it.
-        CrossPromo.OnVideoIncutLoaded += delegate ()
-        {
-            CrossPromo.PrepareVideoInCut(null);
-        };
+        CrossPromo.OnVideoIncutLoaded += PrepareVideoInCut;
 
 
     }
 
+    private void PrepareVideoInCut()
+    {
+        CrossPromo.PrepareVideoInCut(null);
+    }
 
     private void OnDisable()
     {
-
+        CrossPromo.OnVideoIncutLoaded -= PrepareVideoInCut;
+        CrossPromo.OnInterstitialLoaded -= CrossPromo.ShowInterstitial;
     }
 
     public void ShowVideo()
@@ -57,12 +59,9 @@ public class TestAd : MonoBehaviour
     public void ShowInter()
     {
         CrossPromo.RequestInterstitial();
-        // Each press adds another handler, so later loads show the interstitial once per earlier
-        // press.
-        CrossPromo.OnInterstitialLoaded += delegate ()
-        {
-            CrossPromo.ShowInterstitial();
-        };
+        // The handler is attached once, however often the button is pressed.
+        CrossPromo.OnInterstitialLoaded -= CrossPromo.ShowInterstitial;
+        CrossPromo.OnInterstitialLoaded += CrossPromo.ShowInterstitial;
 
     }
 

@@ -53,6 +53,7 @@ namespace AdsSystem
 
                     AdsLogger.LogEvent(AD_SOURCE.FB, AD_TYPE.BANNER, AD_EVENT.REQUEST, _id);
                     // The height is always the 50-point banner, whatever size was requested.
+                    if(adView != null) adView.Dispose();
                     adView = new AdView(id, AudienceNetwork.AdSize.BANNER_HEIGHT_50);
                     adView.Register(this.gameObject);
                     adView.AdViewDidLoad = (() => {

@@ -47,6 +47,7 @@ namespace AdsSystem
                     _id = id;
 
                     AdsLogger.LogEvent(AD_SOURCE.FB, AD_TYPE.INTER, AD_EVENT.REQUEST, _id);
+                    if(interstitialAd != null) interstitialAd.Dispose();
                     interstitialAd = new InterstitialAd(id);
                     interstitialAd.Register(gameObject);
 

@@ -45,14 +45,11 @@ namespace AdsSystem
                     _id = id;
 
                     AdsLogger.LogEvent(AD_SOURCE.FB, AD_TYPE.REWARDED, AD_EVENT.REQUEST, _id);
-                    rewardedVideoAd = new RewardedVideoAd(id);
+                    if(rewardedVideoAd != null) rewardedVideoAd.Dispose();
                     RewardData data = new RewardData();
                     data.UserId = "USER_ID";
                     data.Currency = "REWARD_ID";
-
-                    // This second instance is built with the reward data but not kept; only the
-                    // first instance is registered, wired and loaded.
-                    new RewardedVideoAd(id, data);
+                    rewardedVideoAd = new RewardedVideoAd(id, data);
 
                     rewardedVideoAd.Register(gameObject);
 
@@ -78,9 +75,6 @@ namespace AdsSystem
 
                     rewardedVideoAd.RewardedVideoAdWillLogImpression = (() => {
                         AdsLogger.LogEvent(AD_SOURCE.FB, AD_TYPE.REWARDED, AD_EVENT.IMPRESSION, _id);
-                        // An impression alone already counts as watched, so closing after the
-                        // impression reports completion unless a later fail event clears it.
-                        _isWhatched = true;
                     });
 
                     rewardedVideoAd.RewardedVideoAdDidClick = (() => {

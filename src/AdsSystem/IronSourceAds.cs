@@ -49,7 +49,7 @@ namespace AdsSystem
 
             // Runs before the first requests so that a player who bought ad removal gets the
             // placeholder banner and interstitial.
-            if (AdsDisabled) DisableAds();
+            if (AdsDisabled) _ironsource.OnAdsDisabled();
 
             // The banner is shown as soon as loading finishes, whether or not it succeeded.
             RequestBanner(BannerSize.SMART_BANNER, BannerPosition.BOTTOM, (res) => { ShowBanner(); });

@@ -5,8 +5,7 @@ using AdsSystem;
 namespace AdsSystem
 {
     /// <summary>
-    /// Rewarded placeholder whose Request answers true even though IsLoaded is always false, so a
-    /// caller told the ad loaded will find Show does nothing.
+    /// Rewarded placeholder; IsLoaded is always false and Request always answers false.
     /// </summary>
     [Serializable]
     public class IronSourceReward : IAdReward
@@ -36,7 +35,7 @@ namespace AdsSystem
             OnLoaded = null;
             OnLoaded += loadedCallback;
 
-            if(OnLoaded != null) OnLoaded(true);
+            if(OnLoaded != null) OnLoaded(false);
         }
 
         public void Unsubscribe() {

@@ -65,8 +65,8 @@ namespace AdsSystem
                 Debug.Log("Ad random provider: " + RandomProvider.ToString());
             }
 
-            // For Unity-based types the branches are empty and leave the requesters without
-            // sequences, so their Request and Show calls do nothing.
+            // The facade has no Unity controller: UNITY_FACEBOOK keeps its Facebook fallback, and
+            // the other Unity-based types leave the requesters without sequences.
             if (requestType == AdsRequestType.ADMOB)
             {
                 _bannerRequester.SetSequences(new[] { Ads.AdMob });
@@ -105,7 +105,9 @@ namespace AdsSystem
             }
             else if (requestType == AdsRequestType.UNITY_FACEBOOK)
             {
-
+                _bannerRequester.SetSequences(new[] { Ads.Facebook });
+                _interstitialRequester.SetSequences(new[] { Ads.Facebook });
+                _rewardRequester.SetSequences(new[] { Ads.Facebook });
             }
             else if (requestType == AdsRequestType.UNITY_ADMOB)
             {

@@ -88,7 +88,7 @@ namespace CrossPromoSystem
             var id = string.Empty;
             if (!string.IsNullOrEmpty(NewInfo))
             {
-                id = GetId(NewInfo);
+                id = GetId(type, NewInfo);
                 // The id chosen here names the cached file, so the next offline run reads back the
                 // same ad file through this key.
                 PlayerPrefs.SetString("lastLoadedId" + type, id);
@@ -161,10 +161,11 @@ namespace CrossPromoSystem
 
 
         /// <summary>
-        /// Returns the id of the first entry under the language node, null when neither the system
-        /// language nor the default exists, and empty when the language node has no entries.
+        /// Returns the id of the first entry of the type under the language node, by the same rule
+        /// as parsing; null when neither the system language nor the default exists, and empty when
+        /// the language node has no such entry.
         /// </summary>
-        private string GetId(string json)
+        private string GetId(CROSS_TYPE type, string json)
         {
             var jsonNode = JSON.Parse(json);
             var systemLanguage = _systemLanguageCode;
@@ -185,6 +186,8 @@ namespace CrossPromoSystem
             {
                 foreach (JSONNode elem in mainElem.Children)
                 {
+                    if (elem["type"] == null || (elem["type"].Value.ToUpper() == "SMALL" ? CROSS_TYPE.SMALL : CROSS_TYPE.BIG) != type)
+                        continue;
                     return elem["id"].Value;
                 }
             }
@@ -304,16 +307,20 @@ namespace CrossPromoSystem
                 return;
             }
 
+            var changed = false;
             foreach (JSONNode mainElem in languageNode.Children)
             {
                 foreach (JSONNode elem in mainElem.Children)
                 {
-                    // Uses the same SMALL-or-BIG rule as parsing, so the entry that gets updated
-                    // is the one that was read.
+                    // Uses the same rule as parsing and takes only the first match, so the entry
+                    // that gets updated is the one that was read.
+                    if (elem["type"] == null)
+                        continue;
                     var tempType = elem["type"].Value.ToUpper() == "SMALL"
                         ? CROSS_TYPE.SMALL
                         : CROSS_TYPE.BIG;
-                    if (tempType != data.Type) continue;
+                    if (tempType != data.Type || changed) continue;
+                    changed = true;
 
                     elem["name"].Value = data.Name;
                     if (!data.AppUrl.Contains("&device_id="))

@@ -19,7 +19,7 @@ namespace GlobalAdsService
 	{
 		public virtual bool AdsEnable
 		{
-			get { return Ads.AdsDisabled; }
+			get { return !Ads.AdsDisabled; }
 			set
 			{
 				if (value)

@@ -19,7 +19,7 @@ namespace GlobalAdsService
 	{
 		public override bool AdsEnable
 		{
-			get { return IronSourceAds.AdsDisabled; }
+			get { return !IronSourceAds.AdsDisabled; }
 			set
 			{
 				if (value)

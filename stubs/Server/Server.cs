@@ -28,6 +28,9 @@ namespace Server
         /// <summary>The file served at LevelsPath; null or missing answers 404.</summary>
         public string LevelsFile;
 
+        /// <summary>A file served as the promo list in place of the built one, when set.</summary>
+        public string PromoFile;
+
         public int Port { get; private set; }
 
         // The promoted apps, in the order the list offers them.
@@ -119,7 +122,8 @@ namespace Server
             {
                 // {version}/{identifier}/{device}
                 var parts = path.Substring(PromoListPath.Length).Split('/');
-                return parts.Length == 3 ? PromoList(Uri.UnescapeDataString(parts[1]), host) : null;
+                if (parts.Length != 3) return null;
+                return PromoFile != null ? File.ReadAllBytes(PromoFile) : PromoList(Uri.UnescapeDataString(parts[1]), host);
             }
 
             // Blank placeholder bytes for the videos the lists name.

@@ -112,11 +112,16 @@ public class AdsTests : IDisposable
     }
 
     [Theory]
-    [InlineData(typeof(IronSourceAdAndIncutController), false, false)]
-    [InlineData(typeof(EmptyGlobalAdsController), null, null)]
-    public void PlaceholderStrategies_AnswerWithoutAds(Type strategy, bool? rewardAnswer, bool? interAnswer)
+    [InlineData(typeof(IronSourceAdAndIncutController), false, false, true)]
+    [InlineData(typeof(EmptyGlobalAdsController), null, null, false)]
+    public void PlaceholderStrategies_AnswerWithoutAds(Type strategy, bool? rewardAnswer, bool? interAnswer, bool adsEnable)
     {
         GlobalAds.Init((IGlobalAdController)Activator.CreateInstance(strategy));
+        Assert.Equal(adsEnable, GlobalAds.AdsEnable);
+        // The ironSource rewarded placeholder cannot show, so it never answers loaded.
+        bool? ironSourceReward = null;
+        new IronSourceReward().Request("", r => ironSourceReward = r);
+        Assert.False(ironSourceReward);
         bool? reward = null, inter = null;
         bool called = false;
         GlobalAds.RequestRewardAd(r => reward = r);
@@ -136,7 +141,8 @@ public class AdsTests : IDisposable
     [InlineData(AdsRequestType.FACEBOOK, "FB")]
     [InlineData(AdsRequestType.ADMOB, "ADMOB")]
     [InlineData(AdsRequestType.RANDOM, "ADMOB FB")] // the stored main network, AdMob, goes first
-    public void RequestType_OrdersTheNetworks_AndAFailedFirstFallsBackToTheSecond(AdsRequestType type, string order)
+    [InlineData(AdsRequestType.RANDOM, "FB", "UNITY")] // Unity has no controller: its Facebook fallback serves
+    public void RequestType_OrdersTheNetworks_AndAFailedFirstFallsBackToTheSecond(AdsRequestType type, string order, string main = "ADMOB")
     {
         var networks = order.Split(' ');
         var first = networks[0] == "FB" ? AdsConfig.Facebook : AdsConfig.AdMob;
@@ -144,7 +150,7 @@ public class AdsTests : IDisposable
         Ads.Init();
         Engine.Platform = RuntimePlatform.IPhonePlayer;
         first.InterstitialPlatformID.IosId = "";
-        PlayerPrefs.SetString("MainAd", "ADMOB");
+        PlayerPrefs.SetString("MainAd", main);
         try
         {
             Ads.RequestType = type;
@@ -178,7 +184,9 @@ public class AdsTests : IDisposable
     public void DisableAds_SwapsInPlaceholdersButKeepsRewarded_AndStaysSoAfterARestart()
     {
         GlobalAds.Init(new DefauldGlobalAdController());
+        Assert.True(GlobalAds.AdsEnable);
         GlobalAds.AdsEnable = false;
+        Assert.False(GlobalAds.AdsEnable);
         Assert.IsType<AdDisableBanner>(Ads.Facebook.Banner);
         Assert.IsType<AdDisableInterstitial>(Ads.AdMob.Interstitial);
         Assert.IsType<AdMobReward>(Ads.AdMob.Reward);
@@ -201,6 +209,35 @@ public class AdsTests : IDisposable
         Assert.IsType<AdMobInterstitial>(Ads.AdMob.Interstitial);
         Assert.IsType<FacebookBanner>(Ads.Facebook.Banner);
         Assert.True(Engine.RunUntil(() => GlobalAds.IsInterstitialAdLoaded && BannerShown()));
+    }
+
+    [Fact]
+    public void FacebookRewardedGrantsTheRewardWithItsDataOnlyWhenWatchedToTheEnd()
+    {
+        Ads.Init();
+        void Load()
+        {
+            bool loaded = false;
+            Ads.RequestRewarded(r => loaded = r);
+            Assert.True(Engine.RunUntil(() => loaded));
+        }
+        Load();
+        bool watched = false, closed = false;
+        Ads.ShowRewarded(null, () => closed = true, () => watched = true);
+        Assert.True(Engine.RunUntil(() => watched));
+        Assert.False(closed);
+        Assert.Contains(TestRun.log, l => l.StartsWith("AudienceNetwork: reward granted") && l.EndsWith(" to USER_ID in REWARD_ID"));
+
+        // Closed by the player after its impression, before the end: no reward.
+        Load();
+        watched = false;
+        Ads.ShowRewarded(null, () => closed = true, () => watched = true);
+        var ad = TestRun.Field<AudienceNetwork.RewardedVideoAd>(FacebookRewarded.Instance, "rewardedVideoAd");
+        ad.RewardedVideoAdWillLogImpression();
+        ad.RewardedVideoAdDidClose();
+        Engine.Run(0.2f);
+        Assert.True(closed);
+        Assert.False(watched);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using CrossPromoSystem;
 using CrossPromoSystem.Log;
 using GlobalAdsService;
+using Newtonsoft.Json.Linq;
 using Server;
 using SessionSystem;
 using UnityEngine;
@@ -73,6 +74,33 @@ public class CrossPromoTests : IDisposable
             "INCUT LOADED BlockRacer", "INTER LOADED SkyJumper", "INCUT LOADED BubbleFarm",
             "INTER LOADED TowerStack", "INCUT LOADED BubbleFarm", "INCUT FAILED_LOAD "
         }, _log);
+    }
+
+    [Fact]
+    public void TheServicesFirstEntryOfTheRequestedTypeIsStoredAloneAndReadBackOffline()
+    {
+        // An interstitial entry first, two in-cut entries, and one entry without a type.
+        JObject Entry(string id, string type, string name) => new JObject
+        {
+            ["id"] = id, ["type"] = type, ["name"] = name, ["appUrl"] = "https://play.google.com/store/apps/details?id=" + name,
+            ["packageName"] = name, ["videoUrl"] = "http://promo.example/videos/" + name + ".mp4", ["callToAction"] = "Play", ["title"] = new JArray("Play " + name),
+        };
+        var list = new JObject { ["EN"] = new JObject { ["promo"] = new JArray(Entry("7", "BIG", "TowerStack"), Entry("8", "SMALL", "BubbleFarm"),
+            Entry("9", "SMALL", "BlockRacer"), new JObject { ["id"] = "10", ["name"] = "Untyped" }) } };
+        _server.PromoFile = Path.Combine(_dir, "list.json");
+        File.WriteAllText(_server.PromoFile, list.ToString());
+        CrossPromo.Init();
+        var request = new BaseCrossPromoRequestController();
+        Assert.True(Request(request.RequestVideoInCut));
+        Assert.True(Request(request.RequestVideoInCut));
+        var saved = JObject.Parse(File.ReadAllText(Path.Combine(_dir, "8adinfo.json")));
+        Assert.Equal(new[] { "TowerStack", "BubbleFarm", "BlockRacer", "Untyped" }, saved["EN"]["promo"].Select(e => (string)e["name"]));
+
+        _server.Stop();
+        TestRun.NewRun(_dir);
+        CrossPromo.Init();
+        Assert.True(Request(new BaseCrossPromoRequestController().RequestVideoInCut));
+        Assert.Equal("INCUT LOADED BubbleFarm", _log.Last());
     }
 
     [Fact]
