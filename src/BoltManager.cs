@@ -91,12 +91,13 @@ public class BoltManager : MonoBehaviour {
 	private Image boltFlashOverlay;
 
 	IEnumerator boltRoutine;
+	int _oldCar;
 
 
 
 	/// <summary>
 	/// The old car index is stored before the swap and written back after the timer, so the swap
-	/// lasts for the whole run.
+	/// lasts for the whole run; a boost cut short by a new one gives the car back first.
 	/// </summary>
 	IEnumerator BoltingRouine()
 	{
@@ -108,7 +109,7 @@ public class BoltManager : MonoBehaviour {
 		boltFlashOverlay.gameObject.SetActive(true);
 
 		// temporary change car :)
-		int _oldCar = CurrentCarManager.Instance.carIndex;
+		_oldCar = CurrentCarManager.Instance.carIndex;
 		CurrentCarManager.Instance.carIndex = 8;
 
 		float _flashAnimTime = 6.5f;
@@ -143,7 +144,7 @@ public class BoltManager : MonoBehaviour {
 		GameManager.Instance.FlashFadeIn(Color.yellow, 2f, 1f);
 
 		CurrentCarManager.Instance.carIndex = _oldCar;
-
+		boltRoutine = null;
 
 	}
 
@@ -194,9 +195,13 @@ public class BoltManager : MonoBehaviour {
 
 	void AcivateBolt()
 	{
-		// Stopping the old coroutine first keeps only one boost running.
+		// Stopping the old coroutine first keeps only one boost running; it gives the old car back
+		// so the new boost stores that one.
 		if (boltRoutine != null)
+		{
 			StopCoroutine(boltRoutine);
+			CurrentCarManager.Instance.carIndex = _oldCar;
+		}
 
 		boltRoutine = BoltingRouine();
 		StartCoroutine(boltRoutine);

@@ -135,16 +135,18 @@ public class GameLevel : MonoBehaviour {
 
 	IEnumerator platformAnimRoutine;
 	Renderer[] renderers;
+	List<Color> originalColors;
 
 	IEnumerator AnimPlatformCoroutine() {
 
-		List<Color> originalColors = new List<Color>();
-		
 		// Colors are stored in the same renderer and material order used below; the two loops must
-		// stay in step.
-		foreach (var renderer in renderers) {
-			foreach (var material in renderer.materials) {
-				originalColors.Add(material.color);
+		// stay in step. They are taken on the first flash only, so a later flash starts from them.
+		if (originalColors == null) {
+			originalColors = new List<Color>();
+			foreach (var renderer in renderers) {
+				foreach (var material in renderer.materials) {
+					originalColors.Add(material.color);
+				}
 			}
 		}
 

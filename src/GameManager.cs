@@ -945,7 +945,7 @@ public class GameManager : MonoBehaviour
         {
             timeInGame = 0;
         }
-        else
+        else if (interpolateCamPos)
         {
             foreach (var item in GetCurrentPlatform().carsBackQueue)
             {

@@ -4,6 +4,7 @@ using System.Linq;
 public class IdFactory : MonoBehaviour
 {
 	static string _lastRandomString;
+	static readonly System.Random _random = new System.Random();
 	const string PP_ID_KEY = "Id_Key";
 	/// <summary>
 	/// Each read increments and persists the counter, so the first id ever returned is 1 and
@@ -29,8 +30,7 @@ public class IdFactory : MonoBehaviour
 		get
 		{
 			string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
-			var random = new System.Random();
-			var result = new string(Enumerable.Repeat(chars, 8).Select(s => s[random.Next(s.Length)]).ToArray());
+			var result = new string(Enumerable.Repeat(chars, 8).Select(s => s[_random.Next(s.Length)]).ToArray());
 			// Only guards against repeating the immediately previous string, not against earlier
 			// ones.
 			if (_lastRandomString == result)

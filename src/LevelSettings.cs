@@ -289,9 +289,11 @@ public class LevelSettings : MonoBehaviour {
 
     lastGameObject = newLevelScript;
 
-    if (!loadedLevels.ContainsKey(currentLevel)) {
-      loadedLevels.Add(currentLevel, newObject);
+    // A level still stored under this index (from before the wrap) gives way to the new one.
+    if (loadedLevels.ContainsKey(currentLevel)) {
+      Destroy(loadedLevels[currentLevel]);
     }
+    loadedLevels[currentLevel] = newObject;
 
     SummonTrainsForLevel(newLevelScript, info);
 

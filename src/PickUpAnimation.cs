@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class PickUpAnimation : MonoBehaviour
@@ -11,7 +12,7 @@ public class PickUpAnimation : MonoBehaviour
     [SerializeField] Vector3 _endScale;
     [SerializeField] Vector3 _centreScale;
     Transform _ui;
-    Transform _lastMoved;
+    List<Transform> _moved = new List<Transform>();
     Camera _camera;
 
     void Awake()
@@ -26,7 +27,7 @@ public class PickUpAnimation : MonoBehaviour
     public void Move(Transform trans, Transform target)
     {
         _ui = target;
-        _lastMoved = trans;
+        _moved.Add(trans);
         StartCoroutine(MoveCorutine(trans));
     }
     IEnumerator MoveCorutine(Transform trans)
@@ -55,17 +56,18 @@ public class PickUpAnimation : MonoBehaviour
                 trans.localScale = Vector3.Lerp(trans.localScale, _endScale, _scaleToUISpeed * Time.deltaTime);
                 yield return null;
             }
+            _moved.Remove(trans);
             Destroy(trans.gameObject);
         }
     }
 
     void OnDisable()
     {
-        // Only the most recently moved object is destroyed; earlier ones still in flight stop
-        // mid-way when coroutines are stopped.
-        if(_lastMoved != null){
-            Destroy(_lastMoved.gameObject);
-            StopAllCoroutines();
+        // Every object still in flight is destroyed, as its coroutine stops with the others.
+        foreach (var moved in _moved){
+            if(moved != null) Destroy(moved.gameObject);
         }
+        _moved.Clear();
+        StopAllCoroutines();
     }
 }

@@ -24,12 +24,12 @@ public class RailTrack : MonoBehaviour {
     }
 
     // For non-cars a ratio of 0.75 or less gives newRatio 0, so the rotation holds the first
-    // node's rotation over most of the segment.
+    // node's rotation over most of the segment and turns over the last quarter.
     if (!isCar) {
       float newRatio = 0;
 
       if (ratio > 0.75f) {
-        newRatio = 1 - (1 - ratio);
+        newRatio = 1 - (1 - ratio) * 4;
       }
 
       return Quaternion.Lerp(firstRot, secondRot, newRatio);
@@ -74,9 +74,9 @@ public class RailTrack : MonoBehaviour {
     // With ratio 0, tx equals p1.x, so each segment starts on its node.
     var tt = ratio * ratio;
     var ttt = tt * ratio;
-    var tx = 0.5f * (2f * p1.x + (-p0.x + p2.x) * tt + (2f * p0.x - 5f * p1.x + 4f * p2.x - p3.x) * tt + (-p0.x + 3f * p1.x - 3f * p2.x + p3.x) * ttt);
-    var ty = 0.5f * (2f * p1.y + (-p0.y + p2.y) * tt + (2f * p0.y - 5f * p1.y + 4f * p2.y - p3.y) * tt + (-p0.y + 3f * p1.y - 3f * p2.y + p3.y) * ttt);
-    var tz = 0.5f * (2f * p1.z + (-p0.z + p2.z) * tt + (2f * p0.z - 5f * p1.z + 4f * p2.z - p3.z) * tt + (-p0.z + 3f * p1.z - 3f * p2.z + p3.z) * ttt);
+    var tx = 0.5f * (2f * p1.x + (-p0.x + p2.x) * ratio + (2f * p0.x - 5f * p1.x + 4f * p2.x - p3.x) * tt + (-p0.x + 3f * p1.x - 3f * p2.x + p3.x) * ttt);
+    var ty = 0.5f * (2f * p1.y + (-p0.y + p2.y) * ratio + (2f * p0.y - 5f * p1.y + 4f * p2.y - p3.y) * tt + (-p0.y + 3f * p1.y - 3f * p2.y + p3.y) * ttt);
+    var tz = 0.5f * (2f * p1.z + (-p0.z + p2.z) * ratio + (2f * p0.z - 5f * p1.z + 4f * p2.z - p3.z) * tt + (-p0.z + 3f * p1.z - 3f * p2.z + p3.z) * ttt);
     return new Vector3(tx, ty, tz);
   }
 

@@ -16,8 +16,9 @@ public class SpriteAnimationController : MonoBehaviour
 	void Awake ()
 	{
 		thisImage = GetComponent<Image>();
-		// Play runs before names are filled in, but the coroutine does not read Name.
-		if (PlayOnAwake) {Play();}
+		// Play runs before names are filled in, but the coroutine does not read Name. OnEnable plays
+		// the first animation of an enabled component, so Awake plays it only for a disabled one.
+		if (PlayOnAwake && !enabled) {Play();}
 
 		for (int i = 0; i < Animations.Count; i++)
 		{
@@ -50,7 +51,9 @@ public class SpriteAnimationController : MonoBehaviour
 
 	public void StopAnimating()
 	{
-		animationState = AnimationState.Stopping;
+		// With nothing playing there is nothing to stop, and a later play must not wait for it.
+		if (animationState != AnimationState.Wait)
+			animationState = AnimationState.Stopping;
 	}
 		
 
@@ -84,11 +87,12 @@ public class SpriteAnimationController : MonoBehaviour
 		}
 		while (animationState == AnimationState.InLoop);
 
+		var stopped = animationState == AnimationState.Stopping;
 		animationState = AnimationState.Wait;
 		
 		// On completion the next animation in the list starts automatically, until the last one is
-		// reached.
-		if(nextIndex+1 < Animations.Count){
+		// reached; an animation that was stopped starts none.
+		if(!stopped && nextIndex+1 < Animations.Count){
 			nextIndex++;
 			Play(Animations[nextIndex]);
 		}

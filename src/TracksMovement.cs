@@ -205,8 +205,8 @@ public class TracksMovement : MonoBehaviour
         if (loopAnimation == false)
         {
             // Without looping, the last node is never used as a segment start, so reaching index
-            // Length-1 ends the movement.
-            if (currentRailSegmentIndex >= track.nodes.Length - 1)
+            // Length-1 ends the movement, and so does a reverse movement passing node 0.
+            if (currentRailSegmentIndex >= track.nodes.Length - 1 || currentRailSegmentIndex < 0)
             {
                 isCompleted = true;
                 if (finishedMovement != null && !isResetCar)

@@ -49,18 +49,35 @@ public class ComponentTests
     public void SpriteAnimationsPlayInTurnLoopTheLastAndStopWhenAsked()
     {
         NewRun();
-        var s = Enumerable.Range(0, 4).Select(_ => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
+        var s = Enumerable.Range(0, 5).Select(_ => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToArray();
         var go = new GameObject();
         var image = go.AddComponent<Image>();
         var animations = new List<SpriteAnimation>
         {
             new SpriteAnimation { Frames = s.Take(2).ToList(), FPS = 10, Loop = false },
-            new SpriteAnimation { Frames = s.Skip(2).ToList(), FPS = 10 },
+            new SpriteAnimation { Frames = s.Skip(2).Take(2).ToList(), FPS = 10 },
+            new SpriteAnimation { Frames = s.Skip(4).ToList(), FPS = 10, Loop = false },
         };
-        var controller = Put<SpriteAnimationController>(go, ("Animations", animations));
+        // Played once on awake, though its enable plays too.
+        var controller = Put<SpriteAnimationController>(go, ("Animations", animations), ("PlayOnAwake", true));
         var seen = new List<Sprite>();
-        for (int i = 0; i < 60; i++) { if (seen.LastOrDefault() != image.sprite) seen.Add(image.sprite); Engine.Step(); }
+        void Watch(int frames) { for (int i = 0; i < frames; i++) { if (seen.LastOrDefault() != image.sprite) seen.Add(image.sprite); Engine.Step(); } }
+        Watch(60);
         Assert.Equal(new[] { s[0], s[1], s[2], s[3], s[2], s[3] }, seen.Take(6));
+        Assert.DoesNotContain(s[4], seen);
+
+        // A new play stops the loop, which starts no other animation: the new one runs, then the next in the list.
+        seen.Clear();
+        controller.Play(animations[0]);
+        Watch(30);
+        Assert.Equal(new[] { s[0], s[1], s[4] }, seen.SkipWhile(x => x == s[2] || x == s[3]));
+
+        // A stop with nothing playing leaves the next play free to run.
+        seen.Clear();
+        controller.StopAnimating();
+        controller.Play(animations[1]);
+        Watch(10);
+        Assert.Contains(s[2], seen);
 
         controller.StopAnimating();
         Engine.Run(0.2f);

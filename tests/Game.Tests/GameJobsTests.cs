@@ -195,6 +195,15 @@ public class GameJobsTests
         Engine.Run(3.6f);
         Assert.Equal(2, Cars.carIndex);
         Assert.False(Image("boltTimerProgress").transform.parent.gameObject.activeSelf);
+
+        // Three more bolts during a boost start it over, and the player's car still comes back.
+        bolts.numOfBolts = 3;
+        Engine.Run(2);
+        bolts.numOfBolts = 3;
+        Engine.Run(2);
+        Assert.Equal(8, Cars.carIndex);
+        Engine.Run(5.5f);
+        Assert.Equal(2, Cars.carIndex);
     }
 
     [Fact]

@@ -126,6 +126,16 @@ public class GameTests
         Assert.Equal(Game.topColors[0], Game.Sky.GetColor("_BottomColor"));
         Assert.False(Game.gamePaused);
         Assert.Empty(Engine.Exceptions);
+
+        // A second flash of the platform starts from its own colour, not from the yellowed one.
+        var material = Level.platform.GetComponent<Renderer>().materials[0];
+        var colour = material.color;
+        Level.AnimatePlatform();
+        Engine.Run(0.4f);
+        Assert.NotEqual(colour, material.color);
+        Level.AnimatePlatform();
+        Engine.Step();
+        Assert.All(new[] { colour.r - material.color.r, colour.g - material.color.g, colour.b - material.color.b }, d => Assert.InRange(d, -0.05f, 0.05f));
     }
 
     [Fact]
@@ -214,6 +224,34 @@ public class GameTests
         LevelSettings.Instance.LoadNextLevel();
         Assert.InRange(LevelSettings.Instance.currentLevel, 10, 19);
         Assert.Equal(2, Object.FindObjectsOfType<GameLevel>().Length);
+
+        // Two more rounds past the end: the levels left from before a wrap go, so they do not pile up.
+        for (int wraps = 0; wraps < 2; )
+        {
+            LevelSettings.Instance.LoadNextLevel();
+            Engine.Step();
+            if (LevelSettings.Instance.currentLevel == 23) wraps++;
+            Assert.InRange(Object.FindObjectsOfType<GameLevel>().Length, 2, 4);
+        }
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ATrackCurvesThroughItsNodesAndAReverseMoveWithoutLoopEndsAtItsFirstNode()
+    {
+        Start();
+        var track = new GameObject("Track").AddComponent<RailTrack>();
+        track.nodes = Enumerable.Range(0, 4).Select(i => new GameObject("Node " + i) { transform = { position = new Vector3(i, 0, 0) } }.transform).ToArray();
+        // Evenly spaced nodes on a line: the curve runs straight through them at even speed.
+        Assert.Equal(1.5f, track.LinearAveragedPosition(1, 0.5f).x, 3);
+
+        var mover = new GameObject("Mover").AddComponent<TracksMovement>();
+        mover.track = track;
+        mover.isCar = mover.reverse = true;
+        mover.speedCurveOverTime = new AnimationCurve();
+        Engine.Run(0.5f);
+        Assert.True(mover.isCompleted);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]
