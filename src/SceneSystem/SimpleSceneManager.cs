@@ -2,8 +2,8 @@
  * Starts additive loads and unloads by scene name and turns Unity's global sceneLoaded and
  * sceneUnloaded events back into per-request callbacks. Each request stores its callback in a
  * static dictionary keyed by name, and the matching event invokes and then removes it. Load
- * requests also keep their AsyncOperation under that name for progress queries. All state is
- * static and shared by every caller.
+ * requests also keep their AsyncOperation under that name for progress queries, until the next
+ * load of that name. All state is static and shared by every caller.
  */
 using System;
 using System.Collections.Generic;
@@ -48,7 +48,7 @@ namespace SceneSystem
             // and the load is then never started.
             _loadedSceneCallbacks.Add(sceneName, callback);
 	        
-            _sceneProgrees.Add(sceneName, SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive));
+            _sceneProgrees[sceneName] = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
         }
         private static void AdditiveSceneLoaded(Scene scene, LoadSceneMode mode)
         {
@@ -89,7 +89,6 @@ namespace SceneSystem
                 foreach (var signaledAction in signaledActions)
                 {
                     _loadedSceneCallbacks.Remove(signaledAction);
-                    _sceneProgrees.Remove(signaledAction);
                 }
             }
         }
@@ -141,9 +140,8 @@ namespace SceneSystem
 
 
         /// <summary>
-        /// After a scene finishes loading, the loaded handler has already removed its entry, so
-        /// this returns 0, not 1; during a load it returns AsyncOperation.progress, which runs from
-        /// 0 to 1.
+        /// Returns the last load's AsyncOperation.progress, which runs from 0 to 1 and stays 1 once
+        /// the scene has loaded; 0 for a scene never loaded.
         /// </summary>
         public static float GetLoadingProgress(ScenesName scene)
         {

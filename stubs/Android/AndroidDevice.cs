@@ -1,7 +1,8 @@
 // Stands in for the Android phone's Java side that the game calls by name through AndroidJavaClass,
 // AndroidJavaObject and AndroidJavaProxy: UnityPlayer.currentActivity (the activity with the native ad
 // plug-in's calls, answering through the UnityAdCallback proxy), the metric plug-in's helper classes
-// PlatformUtils, PreferenceUtils and Logger, the ad plug-in's dialog helper and android.widget.Toast.
+// PlatformUtils, PreferenceUtils and Logger, the ad plug-in's dialog helper and android.widget.Toast
+// (made only on the UI looper, as on a phone).
 // Written from the game's calls: each answers plainly and logs what it was asked.
 using System;
 using System.Collections;
@@ -23,11 +24,14 @@ namespace AndroidStandIn
     }
 
     /// <summary>
-    /// The main thread's looper: runs posted work on a later frame of the frame loop.
+    /// The main thread's looper: runs posted work on a later frame of the frame loop. The game's own
+    /// frames are not on it (Unity's thread is not Android's UI thread).
     /// </summary>
     public class Looper : MonoBehaviour
     {
         static Looper _main;
+
+        public static bool OnLooper { get; private set; }
 
         public static void Post(Action work)
         {
@@ -43,7 +47,9 @@ namespace AndroidStandIn
         static IEnumerator Later(Action work)
         {
             yield return null;
-            work();
+            OnLooper = true;
+            try { work(); }
+            finally { OnLooper = false; }
         }
     }
 
@@ -116,6 +122,8 @@ namespace AndroidStandIn
         }
 
         public static void close(Activity activity) => UnityPlayer.Log("close", activity);
+
+        public void runOnUiThread(AndroidJavaRunnable action) => Looper.Post(() => action());
     }
 
     [JavaClass("com.obterel.metric.helper.PlatformUtils")]
@@ -237,6 +245,7 @@ namespace AndroidStandIn
         public static Toast makeText(Activity context, string text, int duration)
         {
             UnityPlayer.Log("Toast.makeText", context, text, duration);
+            if (!Looper.OnLooper) throw new InvalidOperationException("Can't toast on a thread that has not called Looper.prepare()");
             return new Toast(text);
         }
 

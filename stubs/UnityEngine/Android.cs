@@ -17,6 +17,8 @@ namespace UnityEngine.StandIn
 
 namespace UnityEngine
 {
+	public delegate void AndroidJavaRunnable();
+
 	public class AndroidJavaException : Exception
 	{
 		public AndroidJavaException(string message, Exception inner = null) : base(message, inner) { }

@@ -144,6 +144,6 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] float m_Value;
 		public float minValue = 0f, maxValue = 1f;
-		public float value { set => m_Value = Mathf.Clamp(value, minValue, maxValue); }
+		public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, minValue, maxValue); }
 	}
 }

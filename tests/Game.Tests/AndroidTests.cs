@@ -122,8 +122,10 @@ namespace Game.Tests
             Assert.True(Engine.Click("OnNegativeBtnClick"));
             Assert.Equal((1, 1), (yes, no));
 
+            // The toast is made on the UI thread, a frame later.
             AndroidNativePopup.ShowAndroidToast("Saved");
             PopupDialog.CloseApp();
+            Engine.Step();
             Assert.Contains("ANDROID: Toast: Saved", _log);
             Assert.Contains("ANDROID: close(activity)", _log);
         }

@@ -1,6 +1,9 @@
+using System.Reflection;
 using SceneSystem;
+using SceneSystem.UI;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 public class SceneMark : MonoBehaviour
@@ -84,11 +87,25 @@ public class SceneSystemTests
         Assert.True(operation.progress < 1);
         Assert.Equal(operation.progress, SceneController.GetProgress(ScenesName.Main));
 
+        // A loading screen's bar follows the load by name and ends full.
+        var screen = new GameObject("PreLoading");
+        screen.SetActive(false);
+        var ui = screen.AddComponent<PreLoadingUIController>();
+        var bar = new GameObject("Bar").AddComponent<Slider>();
+        bar.maxValue = 100;
+        typeof(PreLoadingUIController).GetField("_progressBar", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, bar);
+        screen.SetActive(true);
+        ui.StartCoroutine(ui.ChangeProgress(ScenesName.Main));
+
         Engine.Run(0.5f);
         Assert.Equal(new[] { "+Main", "main loaded", "+MainMenu", "menu loaded" }, SceneMark.Log);
         Assert.True(operation.isDone);
         Assert.Equal(1, operation.progress);
-        Assert.Equal(0, SceneController.GetProgress(ScenesName.Main)); // dropped once loaded
+        Assert.Equal(1, SceneController.GetProgress(ScenesName.Main));
+        Assert.Equal(100, bar.value);
+        bar.value = 5;
+        Engine.Step();
+        Assert.Equal(5, bar.value); // the bar's coroutine has ended
 
         Assert.Equal(new[] { "-Main", "done" }, Do(done => SimpleSceneManager.Unload("Main", done)));
         Assert.True(Loaded("MainMenu"));

@@ -1,7 +1,8 @@
 /*
  * Drives a loading-screen progress slider, either from an AsyncOperation passed to AddProgress or
  * by polling SceneController for a scene name. Both coroutines write progress times 100 each frame
- * and stop early once _stopChangeProgress is set, which ChangeProgress(float) does.
+ * until the 0..1 progress reaches 1, and stop early once _stopChangeProgress is set, which
+ * ChangeProgress(float) does.
  */
 using System.Collections;
 using UnityEngine;
@@ -37,7 +38,7 @@ namespace SceneSystem.UI
 		}
 		private IEnumerator ChangeProgress(AsyncOperation progress)
 		{
-			while (progress.progress < 100 && !_stopChangeProgress)
+			while (progress.progress < 1 && !_stopChangeProgress)
 			{
 
 				if (progress == null)
@@ -60,7 +61,7 @@ namespace SceneSystem.UI
 		public IEnumerator ChangeProgress(ScenesName name)
 		{
 			_stopChangeProgress = false;
-			while (SceneController.GetProgress(name) < 100 && !_stopChangeProgress)
+			while (SceneController.GetProgress(name) < 1 && !_stopChangeProgress)
 			{
 
 				_progressBar.value = SceneController.GetProgress(name) * 100; 
