@@ -11,7 +11,7 @@ public class ComponentTests
     class Host : MonoBehaviour { }
 
     // Adds T with its serialized fields set before Awake, as a scene loads it.
-    static T Put<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+    internal static T Put<T>(GameObject go, params (string field, object value)[] fields) where T : Component
     {
         go.SetActive(false);
         var c = go.AddComponent<T>();

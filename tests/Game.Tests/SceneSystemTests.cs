@@ -1,4 +1,3 @@
-using System.Reflection;
 using SceneSystem;
 using SceneSystem.UI;
 using UnityEngine;
@@ -88,13 +87,9 @@ public class SceneSystemTests
         Assert.Equal(operation.progress, SceneController.GetProgress(ScenesName.Main));
 
         // A loading screen's bar follows the load by name and ends full.
-        var screen = new GameObject("PreLoading");
-        screen.SetActive(false);
-        var ui = screen.AddComponent<PreLoadingUIController>();
         var bar = new GameObject("Bar").AddComponent<Slider>();
         bar.maxValue = 100;
-        typeof(PreLoadingUIController).GetField("_progressBar", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, bar);
-        screen.SetActive(true);
+        var ui = ComponentTests.Put<PreLoadingUIController>(new GameObject("PreLoading"), ("_progressBar", bar));
         ui.StartCoroutine(ui.ChangeProgress(ScenesName.Main));
 
         Engine.Run(0.5f);
