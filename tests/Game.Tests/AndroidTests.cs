@@ -1,4 +1,4 @@
-// Jobs 18 (NextCountToRate), 22 (GalrotorGlobalAdsDefauld), 28 (native logger) and 29 (Android bridges):
+// NextCountToRate, GalrotorGlobalAdsDefauld, the native logger and the Android bridges:
 // on the Android platform they reach the device stand-in of stubs/Android; off Android they stay inert.
 using GlobalAdsService;
 using RateUsSystem;

@@ -1,4 +1,4 @@
-// Job 30: the standalone components and helpers no game code calls, put on scene objects as a scene would.
+// The standalone components and helpers no game code calls, put on scene objects as a scene would.
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;

@@ -8,7 +8,7 @@ using Xunit;
 using static TestRun;
 using Object = UnityEngine.Object;
 
-// Job 20: CrossRoad.PM downloads the level list from its remote config URL into LevelSettings.
+// CrossRoad.PM downloads the level list from its remote config URL into LevelSettings.
 public class RemoteConfigTests : IDisposable
 {
     private readonly LocalServer _server = new LocalServer();

@@ -1,4 +1,4 @@
-// Jobs 9 to 19 and 30: menu, shop, music, hidden controls, debug jump, pickups, bolts, moving platform, effects,
+// Menu, shop, music, hidden controls, debug jump, pickups, bolts, moving platform, effects,
 // rate us, remove ads and the components they rest on, through the scenes of example/ (Scenes).
 using System.Reflection;
 using PurchasingSystem;
@@ -11,7 +11,7 @@ using Xunit;
 using static TestRun;
 using Object = UnityEngine.Object;
 
-public class GameJobsTests
+public class GameFeatureTests
 {
     static GameManager Game => TestRun.Game;
     static CurrentCarManager Cars => CurrentCarManager.Instance;
