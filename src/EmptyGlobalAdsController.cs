@@ -130,7 +130,7 @@ public class EmptyGlobalAdsController : IGlobalAdController
      
     }
 
-    public virtual void SetVideoInСutCrossPromoPosition(Vector2 position, Vector2 size, Vector2 anchorMin, Vector2 anchorMax)
+    public virtual void SetVideoInCutCrossPromoPosition(Vector2 position, Vector2 size, Vector2 anchorMin, Vector2 anchorMax)
     {
         
     }

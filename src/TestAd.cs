@@ -67,7 +67,7 @@ public class TestAd : MonoBehaviour
 
     public void HideVideo()
     {
-        CrossPromo.HideVideoInСut();
+        CrossPromo.HideVideoInCut();
     }
 
     public void HideInter()

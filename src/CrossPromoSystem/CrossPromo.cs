@@ -15,9 +15,9 @@ namespace CrossPromoSystem
     public static class CrossPromo
     {
         public static event Action OnVideoIncutLoaded;
-        public static event Action OnVideoInСutFailedLoad;
-        public static event Action OnVideoInСutShow;
-        public static event Action OnVideoInСutClose;
+        public static event Action OnVideoInCutFailedLoad;
+        public static event Action OnVideoInCutShow;
+        public static event Action OnVideoInCutClose;
 
         public static event Action OnInterstitialLoaded;
         public static event Action OnInterstitialFailedLoad;
@@ -112,7 +112,7 @@ namespace CrossPromoSystem
             Debug.Log("CROSS PROMO: in-cut at " + _videoInCutPosition + " size " + _videoInCutSize +
                       " anchors " + _videoInCutAnchorMin + " " + _videoInCutAnchorMax);
             Show(CROSS_TYPE.INCUT, _videoInCut);
-            OnVideoInСutShow?.Invoke();
+            OnVideoInCutShow?.Invoke();
         }
 
         public static void ShowInterstitial()
@@ -125,14 +125,14 @@ namespace CrossPromoSystem
             OnInterstitialShow?.Invoke();
         }
 
-        public static void HideVideoInСut()
+        public static void HideVideoInCut()
         {
             if (!VideoIncutIsShown)
                 return;
 
             VideoIncutIsShown = false;
             CrossPromoLogger.LogEvent(CROSS_TYPE.INCUT, CROSS_EVENT.HIDED, _videoInCut.Name);
-            OnVideoInСutClose?.Invoke();
+            OnVideoInCutClose?.Invoke();
         }
 
         public static void HideInterstitial()
@@ -145,7 +145,7 @@ namespace CrossPromoSystem
             OnInterstitialClose?.Invoke();
         }
 
-        public static void SetVideoInСutPosition(Vector2 position, Vector2 size, Vector2 anchorMin, Vector2 anchorMax)
+        public static void SetVideoInCutPosition(Vector2 position, Vector2 size, Vector2 anchorMin, Vector2 anchorMax)
         {
             _videoInCutPosition = position;
             _videoInCutSize = size;
@@ -166,7 +166,7 @@ namespace CrossPromoSystem
             {
                 CrossPromoLogger.LogEvent(type, CROSS_EVENT.FAILED_LOAD, string.Empty);
                 if (inCut)
-                    OnVideoInСutFailedLoad?.Invoke();
+                    OnVideoInCutFailedLoad?.Invoke();
                 else
                     OnInterstitialFailedLoad?.Invoke();
                 return;

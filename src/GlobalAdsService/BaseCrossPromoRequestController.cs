@@ -22,7 +22,7 @@ namespace GlobalAdsService
             CrossPromo.OnVideoIncutLoaded += VideoInCutLoaded;
             // This event name and some others contain a non-Latin letter and must be spelled
             // exactly to match CrossPromo.
-            CrossPromo.OnVideoInСutFailedLoad += VideoInCutFailedLoaded;
+            CrossPromo.OnVideoInCutFailedLoad += VideoInCutFailedLoaded;
         }
 
         #endregion

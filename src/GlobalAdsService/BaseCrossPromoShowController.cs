@@ -19,9 +19,9 @@ namespace GlobalAdsService
         public BaseCrossPromoShowController()
         {
             CrossPromo.OnInterstitialShow += InterstitialShown;
-            CrossPromo.OnVideoInСutShow += VideoInCutShown;
+            CrossPromo.OnVideoInCutShow += VideoInCutShown;
             CrossPromo.OnInterstitialClose += InterstitialClose;
-            CrossPromo.OnVideoInСutClose += VideoInCutClose;
+            CrossPromo.OnVideoInCutClose += VideoInCutClose;
         }
 
         #endregion
@@ -57,7 +57,7 @@ namespace GlobalAdsService
         /// </summary>
         public void CloseVideoInCut()
         {
-            CrossPromo.HideVideoInСut();
+            CrossPromo.HideVideoInCut();
         }
 
         public void CloseInterstitial()

@@ -297,9 +297,9 @@ namespace GlobalAdsService
 			_crossPromoShow.CloseVideoInCut();
 		}
 
-		public virtual void SetVideoInСutCrossPromoPosition(Vector2 position, Vector2 size, Vector2 anchorMin, Vector2 anchorMax)
+		public virtual void SetVideoInCutCrossPromoPosition(Vector2 position, Vector2 size, Vector2 anchorMin, Vector2 anchorMax)
 		{
-			CrossPromo.SetVideoInСutPosition(position, size, anchorMin, anchorMax);
+			CrossPromo.SetVideoInCutPosition(position, size, anchorMin, anchorMax);
 		}
 	}
 }

@@ -185,9 +185,9 @@ namespace GlobalAdsService
 		/// Forwards the in-cut video layout as position, size and the two anchor corners, in that
 		/// order.
 		/// </summary>
-		public static void SetVideoInСutCrossPromoPosition(Vector2 position, Vector2 size, Vector2 anchorMin, Vector2 anchorMax)
+		public static void SetVideoInCutCrossPromoPosition(Vector2 position, Vector2 size, Vector2 anchorMin, Vector2 anchorMax)
 		{
-			_globalAdController.SetVideoInСutCrossPromoPosition(position, size, anchorMin, anchorMax);
+			_globalAdController.SetVideoInCutCrossPromoPosition(position, size, anchorMin, anchorMax);
 		}
 	}
 }

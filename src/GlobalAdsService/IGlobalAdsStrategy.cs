@@ -113,7 +113,7 @@ namespace GlobalAdsService
         /// Places the video in-cut in RectTransform terms: position, size and the minimum and
         /// maximum anchors, each a Vector2.
         /// </summary>
-        void SetVideoInСutCrossPromoPosition(UnityEngine.Vector2 position, UnityEngine.Vector2 size, UnityEngine.Vector2 anchorMin, UnityEngine.Vector2 anchorMax);
+        void SetVideoInCutCrossPromoPosition(UnityEngine.Vector2 position, UnityEngine.Vector2 size, UnityEngine.Vector2 anchorMin, UnityEngine.Vector2 anchorMax);
 
     }
 }
