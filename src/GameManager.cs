@@ -370,11 +370,11 @@ public class GameManager : MonoBehaviour
                 SetLight(0);
                 timeInGame = 0;
 
-                foreach (var lastCarParked in presentCars)
+                foreach (var presentCar in presentCars)
                 {
-                    if (lastCarParked != null)
+                    if (presentCar != null)
                     {
-                        Destroy(lastCarParked.gameObject, 0.1f);
+                        Destroy(presentCar.gameObject, 0.1f);
                     }
                 }
 
@@ -513,24 +513,24 @@ public class GameManager : MonoBehaviour
     {
         for (int i = 0; i < carButtons.Count; i++)
         {
-            Text whatchVideoText = carButtons[i].gameObject.transform.Find("Cars Text").GetComponent<Text>();
+            Text carNameText = carButtons[i].gameObject.transform.Find("Cars Text").GetComponent<Text>();
             Image background = carButtons[i].gameObject.transform.Find("Car Background").GetComponent<Image>();
             Image carSprite = background.gameObject.transform.Find("Car Sprite").GetComponent<Image>();
-            bool buson = false;
+            bool owned = false;
 
             // Only indices within the available cars read purchase state. A zero-cost car always
             // counts as owned.
             if (i < CurrentCarManager.Instance.avaialableCars.Count)
             {
-                buson = CurrentCarManager.Instance.avaialableCars[i].wasBought;
+                owned = CurrentCarManager.Instance.avaialableCars[i].wasBought;
                 if (CurrentCarManager.Instance.avaialableCars[i].cost == 0)
                 {
-                    buson = true;
+                    owned = true;
                 }
             }
 
-            whatchVideoText.text = buson ? CurrentCarManager.Instance.avaialableCars[i].name : CurrentCarManager.Instance.avaialableCars[i].name;
-            background.color = i == CurrentCarManager.Instance.carIndex ? activeCarBgColor : (buson ? inactiveCarBgColor : unavailableCarBgcolor);
+            carNameText.text = owned ? CurrentCarManager.Instance.avaialableCars[i].name : CurrentCarManager.Instance.avaialableCars[i].name;
+            background.color = i == CurrentCarManager.Instance.carIndex ? activeCarBgColor : (owned ? inactiveCarBgColor : unavailableCarBgcolor);
 
             carSprite.color = Color.white;
         }
@@ -873,11 +873,11 @@ public class GameManager : MonoBehaviour
             else
             {
 
-                foreach (var lastCarParked in presentCars)
+                foreach (var presentCar in presentCars)
                 {
-                    if (lastCarParked != null)
+                    if (presentCar != null)
                     {
-                        Destroy(lastCarParked.gameObject, 0.1f);
+                        Destroy(presentCar.gameObject, 0.1f);
                     }
                 }
                 LevelSettings.Instance.ResummonTrains();
@@ -885,11 +885,11 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            foreach (var lastCarParked in presentCars)
+            foreach (var presentCar in presentCars)
             {
-                if (lastCarParked != null)
+                if (presentCar != null)
                 {
-                    Destroy(lastCarParked.gameObject, 0.1f);
+                    Destroy(presentCar.gameObject, 0.1f);
                 }
             }
 
@@ -907,8 +907,7 @@ public class GameManager : MonoBehaviour
         queueIteration = 0;
 
         // The displayed level number is the stage, so three internal levels share one number.
-        string text = "Level " + ((lvl / 3) + 1).ToString();
-        levelInfoText.text = text;
+        levelInfoText.text = "Level " + ((lvl / 3) + 1).ToString();
 
         // The multiplier grows by one each time lvl passes the full list of level definitions.
         // With 10 definitions, lvl 0–9 gives 1 and lvl 10–19 gives 2.
@@ -1203,11 +1202,11 @@ public class GameManager : MonoBehaviour
         SetLight(0);
         timeInGame = 0;
 
-        foreach (var lastCarParked1 in presentCars)
+        foreach (var presentCar in presentCars)
         {
-            if (lastCarParked1 != null)
+            if (presentCar != null)
             {
-                Destroy(lastCarParked1.gameObject, 0.1f);
+                Destroy(presentCar.gameObject, 0.1f);
             }
         }
 
@@ -1493,9 +1492,7 @@ public class GameManager : MonoBehaviour
             minutes += 1;
         }
 
-        var newText = minutes.ToString("00") + ":" + seconds.ToString("00");
-
-        timer.text = newText;
+        timer.text = minutes.ToString("00") + ":" + seconds.ToString("00");
     }
 
     public void ShopLogoPress()
