@@ -34,10 +34,10 @@ public class BoltManager : MonoBehaviour {
 			// null if none is found.
 			if (instance == null)
 			{
-				var b = FindObjectOfType<BoltManager>();
-				if (b != null && !b.destroyed)
+				var sceneInstance = FindObjectOfType<BoltManager>();
+				if (sceneInstance != null && !sceneInstance.destroyed)
 				{
-					instance = b;
+					instance = sceneInstance;
 				}
 			}
 

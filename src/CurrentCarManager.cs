@@ -17,9 +17,9 @@ public class CurrentCarManager : MonoBehaviour {
 	public static CurrentCarManager Instance {
 		get {
 			if (instance == null) {
-				CurrentCarManager o = FindObjectOfType<CurrentCarManager>();
-				if (o != null && !o.destroyed) {
-					instance = o;
+				CurrentCarManager sceneInstance = FindObjectOfType<CurrentCarManager>();
+				if (sceneInstance != null && !sceneInstance.destroyed) {
+					instance = sceneInstance;
 				}
 			}
 
@@ -127,12 +127,12 @@ public class CurrentCarManager : MonoBehaviour {
 	/// still be read.
 	/// </summary>
 	private void ChangeCar() {
-		List<GameObject> list = new List<GameObject>();
+		List<GameObject> newCarQueue = new List<GameObject>();
 
 		foreach (GameObject g in GameManager.Instance.GetCurrentPlatform().carQueue) {
 			GameObject newCar = Instantiate(GetCurrentCarPrefab(), g.transform.position, g.transform.rotation, GameManager.Instance.carQueueParent);
 			
-			list.Add(newCar);
+			newCarQueue.Add(newCar);
 		}
 
 		foreach (GameObject g in GameManager.Instance.GetCurrentPlatform().carQueue) {
@@ -141,7 +141,7 @@ public class CurrentCarManager : MonoBehaviour {
 
 		previewCar.sprite = GetCurrentCarDefinition().sprite;
 
-		GameManager.Instance.GetCurrentPlatform().carQueue = list;
+		GameManager.Instance.GetCurrentPlatform().carQueue = newCarQueue;
 	}
 
 	private void Start()

@@ -13,9 +13,9 @@ public class EffectsManager : MonoBehaviour {
 	public static EffectsManager Instance {
 		get {
 			if (instance == null) {
-				EffectsManager o = FindObjectOfType<EffectsManager>();
-				if (o != null && !o.destroyed) {
-					instance = o;
+				EffectsManager sceneInstance = FindObjectOfType<EffectsManager>();
+				if (sceneInstance != null && !sceneInstance.destroyed) {
+					instance = sceneInstance;
 				}
 			}
 

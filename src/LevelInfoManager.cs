@@ -10,9 +10,9 @@ public class LevelInfoManager : MonoBehaviour {
   public static LevelInfoManager Instance {
     get {
       if (instance == null) {
-        var obj = FindObjectOfType<LevelInfoManager>();
-        if (obj != null && !obj.destroyed)
-          instance = obj;
+        var sceneInstance = FindObjectOfType<LevelInfoManager>();
+        if (sceneInstance != null && !sceneInstance.destroyed)
+          instance = sceneInstance;
       }
 
       return instance;

@@ -13,9 +13,9 @@ public class LevelReferences : MonoBehaviour {
   public static LevelReferences Instance {
     get {
       if (instance == null) {
-        var obj = FindObjectOfType<LevelReferences>();
-        if (obj != null && !obj.destroyed)
-          instance = obj;
+        var sceneInstance = FindObjectOfType<LevelReferences>();
+        if (sceneInstance != null && !sceneInstance.destroyed)
+          instance = sceneInstance;
       }
 
       return instance;

@@ -12,9 +12,9 @@ public class LevelSettings : MonoBehaviour {
   public static LevelSettings Instance {
     get {
       if (instance == null) {
-        var obj = FindObjectOfType<LevelSettings>();
-        if (obj != null && !obj.destroyed)
-          instance = obj;
+        var sceneInstance = FindObjectOfType<LevelSettings>();
+        if (sceneInstance != null && !sceneInstance.destroyed)
+          instance = sceneInstance;
       }
 
       return instance;
@@ -77,20 +77,20 @@ public class LevelSettings : MonoBehaviour {
 
     var i = 0;
 
-    var t = 0;
+    var trainNumber = 0;
 
     foreach (var train in levelInfo.trains) {
       var startDelay = train.initialDelay;
 
-      // With the saved car set to 5, t counts trains, so only the first train in the list gets the
+      // With the saved car set to 5, trainNumber counts trains, so only the first train in the list gets the
       // hard prefabs.
       if (PlayerPrefs.GetInt("Car") == 5) {
-        t++;
+        trainNumber++;
       }
 
       // Runs once, so each TrainEntry makes one train.
       for (var j = 0; j < 1; j++) {
-        var trainObject = Instantiate(t == 1 ? LevelReferences.Instance.hardTrainPrefab : LevelReferences.Instance.trainPrefab, Vector3.zero, Quaternion.identity, levelObject.activeElements.transform);
+        var trainObject = Instantiate(trainNumber == 1 ? LevelReferences.Instance.hardTrainPrefab : LevelReferences.Instance.trainPrefab, Vector3.zero, Quaternion.identity, levelObject.activeElements.transform);
         var locomotive = trainObject.AddComponent<TrainCart>();
         locomotive.isMainLocomotive = true;
         trainObject.name = "Train";
@@ -117,8 +117,8 @@ public class LevelSettings : MonoBehaviour {
           pickup = LevelReferences.Instance.pickups[train.pickupType];
         }
 
-        var cars = trainScript.InitializeTrain(train.numberOfCarts, t == 1 ? LevelReferences.Instance.hardTrainCartPrefab : LevelReferences.Instance.trainCartPrefab, levelObject.middlePos, yPos, train.normalDirection, train.trainSpeed, train.initialDelay, levelObject.activeElements.transform, pickup);
-        currentTrains.AddRange(cars);
+        var trainParts = trainScript.InitializeTrain(train.numberOfCarts, trainNumber == 1 ? LevelReferences.Instance.hardTrainCartPrefab : LevelReferences.Instance.trainCartPrefab, levelObject.middlePos, yPos, train.normalDirection, train.trainSpeed, train.initialDelay, levelObject.activeElements.transform, pickup);
+        currentTrains.AddRange(trainParts);
         var audio = trainObject.GetComponent<AudioSource>();
 
         if (audio != null) {

@@ -18,15 +18,15 @@ public class Pickup : MonoBehaviour {
   /// </summary>
   public void Collect() {
     parentTrain.pickups.Remove(gameObject);
-    var p = Instantiate(GameManager.Instance.collectPickupEffect, gameObject.transform.position, gameObject.transform.rotation);
+    var effect = Instantiate(GameManager.Instance.collectPickupEffect, gameObject.transform.position, gameObject.transform.rotation);
     // Parent then unparent puts the effect at the scene root, so it lives on after the pickup is
     // destroyed.
-    p.transform.SetParent(transform);
-    p.transform.SetParent(null);
-    p.GetComponent<ParticleSystem>().Play();
+    effect.transform.SetParent(transform);
+    effect.transform.SetParent(null);
+    effect.GetComponent<ParticleSystem>().Play();
     var coins = 100;
     EffectsManager.Instance.CreateCoin(gameObject.transform.position, coins);
-    Destroy(p, 2);
+    Destroy(effect, 2);
     GameManager.Instance.sfxSource.PlayOneShot(GameManager.Instance.carparked);
     // Held back briefly, not destroyed at once, so the collect effect is created first.
     Destroy(gameObject, 0.01f);

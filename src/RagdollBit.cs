@@ -19,15 +19,15 @@ public class RagdollBit : MonoBehaviour {
   /// deactivates the object.
   /// </summary>
   IEnumerator Fade() {
-    var _startTime = timeDisappear;
+    var _fadeTimeLeft = timeDisappear;
 
     while (timeBeforeDisappear > 0) {
       timeBeforeDisappear -= Time.deltaTime;
       yield return null;
     }
 
-    while (_startTime > 0) {
-      _startTime -= Time.deltaTime;
+    while (_fadeTimeLeft > 0) {
+      _fadeTimeLeft -= Time.deltaTime;
 
       foreach (var r in renderers) {
         foreach (var m in r.materials) {
@@ -36,7 +36,7 @@ public class RagdollBit : MonoBehaviour {
           StandardShaderUtils.ChangeRenderMode(m, StandardShaderUtils.BlendMode.Fade);
           var c = m.color;
           // Alpha runs down linearly: with 0.8 s fade time, 0.4 s left gives 0.5.
-          c.a = _startTime / timeDisappear;
+          c.a = _fadeTimeLeft / timeDisappear;
           m.color = c;
         }
       }

@@ -121,11 +121,11 @@ public class TracksMovement : MonoBehaviour
 
     void DestroyTrain(GameObject colliderBeingHit)
     {
-        TrainCart train = colliderBeingHit.GetComponent<TrainCart>();
-        if (train == null)
+        TrainCart cart = colliderBeingHit.GetComponent<TrainCart>();
+        if (cart == null)
             return;
 
-        train.parentTrain.DestroyCart(colliderBeingHit, train.cartIndex, train.isMainLocomotive, colliderBeingHit.CompareTag("HardTrain"));
+        cart.parentTrain.DestroyCart(colliderBeingHit, cart.cartIndex, cart.isMainLocomotive, colliderBeingHit.CompareTag("HardTrain"));
     }
 
     void OnCollisionEnter(Collision collision)

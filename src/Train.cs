@@ -71,18 +71,18 @@ public class Train : MonoBehaviour
 
         List<GameObject> allCarts = new List<GameObject>();
 
-        foreach (GameObject train in trainCarts)
+        foreach (GameObject cart in trainCarts)
         {
-            allCarts.Add(train);
+            allCarts.Add(cart);
         }
 
         // Hitting the locomotive smashes every cart and then the locomotive itself. The list is
         // copied first because SmashCart removes entries from trainCarts.
         if (mainLoco)
         {
-            foreach (GameObject gameObject in allCarts)
+            foreach (GameObject cart in allCarts)
             {
-                SmashCart(gameObject, isHardTrain);
+                SmashCart(cart, isHardTrain);
             }
 
             allCarts.Clear();
