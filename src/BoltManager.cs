@@ -128,9 +128,7 @@ public class BoltManager : MonoBehaviour {
 
 			// This is the fraction left of 6.5 seconds; after 3.25 seconds the timer bar shows
 			// 0.5.
-			float _progress = _flashAnimTime / 6.5f;
-
-			boltTimerProgress.fillAmount = _progress;
+			boltTimerProgress.fillAmount = _flashAnimTime / 6.5f;
 
 			yield return null;
 		}

@@ -198,9 +198,8 @@ public class LevelSettings : MonoBehaviour {
     levelScript.platformJumpTime = info.platformJumpTime;
     levelScript.jumpEaseType = info.jumpMovementType;
     levelScript.levelIndex = levelIndex % levels.Count;
-    var currentType = info.levelType;
 
-    switch (currentType) {
+    switch (info.levelType) {
       case LevelType.Single:
         levelScript.singleTrack.gameObject.SetActive(true);
         levelScript.doubleTrack.gameObject.SetActive(false);
@@ -265,9 +264,7 @@ public class LevelSettings : MonoBehaviour {
       newLevelScript.parkingSpaces[i].SetActive(i < info.numberOfParkings);
     }
 
-    var currentType = info.levelType;
-
-    switch (currentType) {
+    switch (info.levelType) {
       case LevelType.Single:
         newLevelScript.singleTrack.gameObject.SetActive(true);
         newLevelScript.doubleTrack.gameObject.SetActive(false);

@@ -69,8 +69,7 @@ namespace CrossPromoSystem
             {
                 if (e.Error == null)
                 {
-                    var data = e.Result;
-                    NewInfo = Encoding.UTF8.GetString(data);
+                    NewInfo = Encoding.UTF8.GetString(e.Result);
                 }
                 (sender as WebClient).Dispose();
 

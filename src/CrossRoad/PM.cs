@@ -29,8 +29,7 @@ namespace CrossRoad
         
         IEnumerator DownloadJson()
         {
-            var _url = configURL;
-            var _www = new WWW(_url);
+            var _www = new WWW(configURL);
             // Waits until the request finishes, so error and text are final when read.
             yield return _www;
 
@@ -61,8 +60,7 @@ namespace CrossRoad
 
         IEnumerator DownloadJsonNotForced()
         {
-            var _url = configURL;
-            var _www = new WWW(_url);
+            var _www = new WWW(configURL);
             yield return _www;
 
             if (_www.error == null)
