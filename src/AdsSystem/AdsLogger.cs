@@ -14,9 +14,9 @@ namespace AdsSystem
         /// <summary>
         /// Starting from an empty delegate makes invoking safe when no one has subscribed.
         /// </summary>
-        public static event AdsEventHandler OnLogEvent = delegate (string a, string b, string s) { };
-        public static event AdsEventHandlerWithPlacement OnLogEventWithPlacement = delegate (string a, string b, string s, string d) { };
-        public static event AdsEventHandlerWithError OnLogEventWithErrorAndPlacement = delegate (string a, string b, string s, string e, string d) { };
+        public static event AdsEventHandler OnLogEvent = delegate (string adSource, string type, string @event) { };
+        public static event AdsEventHandlerWithPlacement OnLogEventWithPlacement = delegate (string adSource, string type, string @event, string placementId) { };
+        public static event AdsEventHandlerWithError OnLogEventWithErrorAndPlacement = delegate (string adSource, string type, string @event, string error, string placementId) { };
 
         public static void LogEvent(AD_SOURCE source, AD_TYPE type, AD_EVENT @event)
         {

@@ -37,7 +37,7 @@ namespace GlobalAdsService
 					ShowInterstitialCrossPromo(null, () =>
 					{
 						_isFirstStart = false;
-						Ads.RequestBanner(BannerSize.SMART_BANNER, BannerPosition.BOTTOM, res2 => { Ads.ShowBanner(); });
+						Ads.RequestBanner(BannerSize.SMART_BANNER, BannerPosition.BOTTOM, bannerLoaded => { Ads.ShowBanner(); });
 					});
 				});
 			}

@@ -65,7 +65,7 @@ namespace SydaRo
                     {
                         ShowInterstitialCrossPromo(null, () =>
                         {
-                            RequestBannerAd(BannerSize.BANNER_300X250, BannerPosition.BOTTOM, b =>
+                            RequestBannerAd(BannerSize.BANNER_300X250, BannerPosition.BOTTOM, bannerLoaded =>
                             {
                                 ShowBannerAd(null, null);
                             });
@@ -75,7 +75,7 @@ namespace SydaRo
             }
             else
             {
-                RequestBannerAd(BannerSize.BANNER_300X250, BannerPosition.BOTTOM, (b =>
+                RequestBannerAd(BannerSize.BANNER_300X250, BannerPosition.BOTTOM, (bannerLoaded =>
                     {
                         ShowBannerAd(null, null);
                     }));

@@ -17,7 +17,7 @@ namespace SydaRo
         /// <summary>
         /// Starts with an empty handler, so invoking it never finds a null delegate.
         /// </summary>
-        public event Action<string, string, string> OnLogError = (a, s, d) => { };
+        public event Action<string, string, string> OnLogError = (type, error, stackTrace) => { };
 
         public void Init()
         {
