@@ -66,7 +66,7 @@ namespace RateUsSystem
             if (_rateUiController == null)
             {
                 var rateUIPrefab = Resources.Load<GameObject>("RateUSPopup");
-                var rateUIGO = (GameObject)GameObject.Instantiate(rateUIPrefab);
+                var rateUIGO = GameObject.Instantiate(rateUIPrefab);
                 _rateUiController = rateUIGO.GetComponent<RateUIController>();
 
                 GameObject.DontDestroyOnLoad(_rateUiController.gameObject);
