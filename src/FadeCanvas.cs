@@ -60,13 +60,13 @@ public class FadeCanvas : MonoBehaviour
     {
         // The fade always starts from fully opaque, whatever the current alpha. At speed 2 it
         // takes about half a second.
-        float i = 1;
+        float alpha = 1;
 
-        while (i >= 0f)
+        while (alpha >= 0f)
         {
-            _thisCanvasGroup.alpha = i;
+            _thisCanvasGroup.alpha = alpha;
             yield return null;
-            i -= speed * Time.unscaledDeltaTime;
+            alpha -= speed * Time.unscaledDeltaTime;
         }
 
         _thisCanvasGroup.alpha = 0;
@@ -79,13 +79,13 @@ public class FadeCanvas : MonoBehaviour
     IEnumerator FadeInCorutine(float speed, Action callback)
     {
         // The fade-in always starts from fully transparent.
-        float i = 0;
+        float alpha = 0;
 
-        while (i <= 1f)
+        while (alpha <= 1f)
         {
-            _thisCanvasGroup.alpha = i;
+            _thisCanvasGroup.alpha = alpha;
             yield return null;
-            i += speed * Time.unscaledDeltaTime;
+            alpha += speed * Time.unscaledDeltaTime;
         }
 
         _thisCanvasGroup.alpha = 1;

@@ -12,14 +12,13 @@ public class SceneSingleton<T> : MonoBehaviour where T : MonoBehaviour
 			// exists in the scene.
 			if (SceneSingleton<T>.instance == null)
 			{
-				T temp = GameObject.FindObjectOfType<T>();
-				if (temp == null)
+				T found = GameObject.FindObjectOfType<T>();
+				if (found == null)
 				{
-					var prefab = new GameObject(typeof(T).ToString(), typeof(T)).GetComponent<T>();
-					SceneSingleton<T>.instance = prefab;
+					SceneSingleton<T>.instance = new GameObject(typeof(T).ToString(), typeof(T)).GetComponent<T>();
 				}
 				else
-					SceneSingleton<T>.instance = temp;
+					SceneSingleton<T>.instance = found;
 			}
 
 			return SceneSingleton<T>.instance;

@@ -59,7 +59,7 @@ namespace SceneSystem
 
             // Matches are collected before any callback runs, because callbacks start new loads
             // that add to this dictionary, and it must not change during enumeration.
-            var signaledActions = new List<string>();
+            var signaledScenes = new List<string>();
             var signaledCallbacks = new List<Action>();
 
             foreach (var keyValue in _loadedSceneCallbacks)
@@ -71,7 +71,7 @@ namespace SceneSystem
                         signaledCallbacks.Add(keyValue.Value);
                     }
 
-                    signaledActions.Add(keyValue.Key);
+                    signaledScenes.Add(keyValue.Key);
                 }
             }
 	        
@@ -84,11 +84,11 @@ namespace SceneSystem
                 }
             }
             
-            if (signaledActions.Count > 0)
+            if (signaledScenes.Count > 0)
             {
-                foreach (var signaledAction in signaledActions)
+                foreach (var signaledScene in signaledScenes)
                 {
-                    _loadedSceneCallbacks.Remove(signaledAction);
+                    _loadedSceneCallbacks.Remove(signaledScene);
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace SceneSystem
             {
                 return;
             }
-            var signaledActions = new List<string>();
+            var signaledScenes = new List<string>();
 
             foreach (var keyValue in _unloadedSceneCallbacks)
             {
@@ -122,15 +122,15 @@ namespace SceneSystem
                         keyValue.Value.Invoke();
                     }
 
-                    signaledActions.Add(keyValue.Key);
+                    signaledScenes.Add(keyValue.Key);
                 }
             }
 
-            if (signaledActions.Count > 0)
+            if (signaledScenes.Count > 0)
             {
-                foreach (var signaledAction in signaledActions)
+                foreach (var signaledScene in signaledScenes)
                 {
-                    _unloadedSceneCallbacks.Remove(signaledAction);
+                    _unloadedSceneCallbacks.Remove(signaledScene);
                 }
             }
 

@@ -66,12 +66,12 @@ namespace SessionSystem
 			IsPaused = false;
 			// The elapsed part of the current interval, measured from its start to the moment of
 			// pause; what remains of the interval is then scheduled.
-			var spentLeft = (int)_pauseTracker.StartTime.Subtract(_startTracker.StartTime).TotalSeconds;
+			var spentSeconds = (int)_pauseTracker.StartTime.Subtract(_startTracker.StartTime).TotalSeconds;
 			
 				// If pause came 10 s into a 15 s interval, the resume timer runs 5 s.
-				ResumeTimer(_repeatTimeSeconds - spentLeft);
-				_startTracker.SetStartTime(DateTime.Now.AddSeconds(-spentLeft));
-				SessionLogger.LogEvent("RESUME_TRACKING " + (_repeatTimeSeconds - spentLeft));
+				ResumeTimer(_repeatTimeSeconds - spentSeconds);
+				_startTracker.SetStartTime(DateTime.Now.AddSeconds(-spentSeconds));
+				SessionLogger.LogEvent("RESUME_TRACKING " + (_repeatTimeSeconds - spentSeconds));
 		}
 
 		public void StopTrack()

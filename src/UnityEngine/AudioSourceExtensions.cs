@@ -9,31 +9,31 @@ namespace UnityEngine
 {
 	public static class AudioSourceExtensions
 	{
-		public static void FadeOut(this AudioSource a, float duration)
+		public static void FadeOut(this AudioSource audioSource, float duration)
 		{
-			if (a == null)
+			if (audioSource == null)
 				return;
 			// The coroutine runs on a MonoBehaviour on the same GameObject; without one, no fade
 			// happens.
-			if (a.GetComponent<MonoBehaviour>() == null)
+			if (audioSource.GetComponent<MonoBehaviour>() == null)
 				return;
-			a.GetComponent<MonoBehaviour>().StartCoroutine(FadeOutCore(a, duration));
+			audioSource.GetComponent<MonoBehaviour>().StartCoroutine(FadeOutCore(audioSource, duration));
 		}
 
 
-		private static IEnumerator FadeOutCore(AudioSource a, float duration)
+		private static IEnumerator FadeOutCore(AudioSource audioSource, float duration)
 		{
-			var _startVolume = a.volume;
-			while (a.volume > 0)
+			var startVolume = audioSource.volume;
+			while (audioSource.volume > 0)
 			{
 				// Example: start volume 0.8, duration 2, 0.02 s frames gives 0.008 per frame, so
 				// the source is silent after about 100 frames, or 2 seconds.
-				a.volume -= _startVolume * Time.deltaTime / duration;
+				audioSource.volume -= startVolume * Time.deltaTime / duration;
 				yield return new WaitForEndOfFrame();
 			}
 
-			a.Stop();
-			a.volume = _startVolume;
+			audioSource.Stop();
+			audioSource.volume = startVolume;
 		}
 	}
 }
