@@ -82,8 +82,8 @@ public class LevelSettings : MonoBehaviour {
     foreach (var train in levelInfo.trains) {
       var startDelay = train.initialDelay;
 
-      // With the saved car set to 5, trainNumber counts trains, so only the first train in the list gets the
-      // hard prefabs.
+      // With the saved car set to 5, trainNumber counts trains, so only the first train in the list
+      // gets the hard prefabs.
       if (PlayerPrefs.GetInt("Car") == 5) {
         trainNumber++;
       }

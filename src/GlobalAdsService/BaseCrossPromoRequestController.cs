@@ -20,8 +20,6 @@ namespace GlobalAdsService
             CrossPromo.OnInterstitialFailedLoad += InterstitialFailedLoaded;
 
             CrossPromo.OnVideoIncutLoaded += VideoInCutLoaded;
-            // This event name and some others contain a non-Latin letter and must be spelled
-            // exactly to match CrossPromo.
             CrossPromo.OnVideoInCutFailedLoad += VideoInCutFailedLoaded;
         }
 
